@@ -1,0 +1,9 @@
+namespace NewMaterialDriver
+{
+    public partial class App : System.Windows.Application
+    {
+        public App()
+        {
+        }
+    }
+}

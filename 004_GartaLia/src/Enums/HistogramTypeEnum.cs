@@ -1,0 +1,11 @@
+namespace GartaLia.Enums
+{
+    public enum HistogramTypeEnum
+    {
+        AbsMax,
+        Max,
+        Min,
+        Step,
+        Time
+    }
+}

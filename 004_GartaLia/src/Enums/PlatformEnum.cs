@@ -1,0 +1,8 @@
+namespace GartaLia.Enums
+{
+    public enum PlatformEnum
+    {
+        Win32,
+        x64
+    }
+}

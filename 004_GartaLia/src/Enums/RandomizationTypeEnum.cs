@@ -1,0 +1,8 @@
+namespace GartaLia.Enums
+{
+    public enum RandomizationTypeEnum
+    {
+        Variable,
+        Field
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace GartaLia.CommonModels
+{
+    class NotifyPropertyChangedInvocatorAttribute : Attribute
+    {
+        public NotifyPropertyChangedInvocatorAttribute()
+        {
+        }
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace GartaLia.Utils
+{
+    public class MathUtils
+    {
+    }
+}
