@@ -141,17 +141,19 @@ namespace Program.Tests
             string inp = Path.Combine(dir, "task.inp");
             File.WriteAllLines(inp, new[] { "/* task */", "MATERIAL \"A\"", "STEP 1", "SOLVE", "STEP 2", "SOLVE" });
             var finished = new ManualResetEventSlim();
+            var paused = new ManualResetEventSlim();
             var steps = new List<int>();
             var parameters = new ExecutionInpParameters { InpFile = inp };
             Execution execution = Execution.CreateNew(parameters);
-            execution.LocationChanged += (s, e) => { lock (steps) steps.Add(e.Step); };
+            execution.LocationChanged += (s, e) => { steps.Add(e.Step); if (steps.Count == 1) { execution.Pause(); paused.Set(); } };
             execution.Finished += (s, e) => finished.Set();
             execution.Pause();
             Assert.Equal(ExecutionState.Init, execution.State);
             execution.Start();
-            execution.Pause();
+            Assert.True(paused.Wait(5000));
             Thread.Sleep(100);
             Assert.Equal(ExecutionState.Paused, execution.State);
+            Assert.Single(steps);
             execution.Resume();
             Assert.True(finished.Wait(5000));
             Assert.Equal(ExecutionState.Finished, execution.State);
@@ -161,11 +163,9 @@ namespace Program.Tests
 
             finished.Reset();
             execution = Execution.CreateNew(new ExecutionInpParameters { InpFile = inp, OutFile = Path.Combine(dir, "b.out"), LogFile = Path.Combine(dir, "b.log"), ErrFile = Path.Combine(dir, "b.err") });
+            execution.LocationChanged += (s, e) => execution.Stop(StopExecutionMethod.Immediately);
             execution.Finished += (s, e) => finished.Set();
             execution.Start();
-            execution.Pause();
-            execution.Stop(StopExecutionMethod.Immediately);
-            execution.Resume();
             Assert.True(finished.Wait(5000));
             Assert.Contains("stopped", File.ReadAllText(Path.Combine(dir, "b.err")));
             Assert.Throws<Exception>(() => Execution.CreateNew(new ExecutionInpParameters { InpFile = Path.Combine(dir, "none.inp") }).Start());

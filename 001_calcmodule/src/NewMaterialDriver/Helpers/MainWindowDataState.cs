@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Data;
 using System.Windows;
-using ApplicationLogic;
+using static NewMaterialDriver.ApplicationLogic;
 using System.Globalization;
 using System.Windows.Media;
 

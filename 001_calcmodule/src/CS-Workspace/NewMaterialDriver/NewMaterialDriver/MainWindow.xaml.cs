@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Text.RegularExpressions;
-using AtenaMaterials.MetaLab.Core;
 using Microsoft.Win32;
 using System.Windows.Input;
 using Swordfish.WPF.Charts;
@@ -54,6 +53,7 @@ namespace NewMaterialDriver
 
         public void RefreshDataView()
         {
+            this.MaterialDataTreeView.ItemsSource = dataState.ResultData;
             this.MaterialDataTreeView.Items.Refresh();
             this.MaterialDataTreeView.UpdateLayout();
         }

@@ -73,6 +73,7 @@ namespace NewMaterialDriver
 
         private void GraphCloseButton_Click(object sender, RoutedEventArgs e)
         {
+            Close();
         }
 
         private void GraphRemoveSelectedButton_Click(object sender, RoutedEventArgs e)

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Xaml;
-using AtenaStudio.Vrx;
 
 namespace NewMaterialDriver
 {
