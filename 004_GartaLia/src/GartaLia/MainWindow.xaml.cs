@@ -191,7 +191,7 @@ namespace GartaLia
             {
                 this.CrossSectionView.md = Utils.PythonUtils.GetMonitorDefinitions(Path.Combine(ProjectView.CurrentProject.AbsoluteProjectPath, "monitors.mxml"));
                 csSelector.ItemsSource = ((IronPython.Runtime.PythonDictionary)CrossSectionView.md[2]).Keys;
-                tSelector.ItemsSource = ((IronPython.Runtime.List)CrossSectionView.md[0]).Cast<dynamic>().Select(p => p.TIME).Distinct().Select(t => Double.Parse((string)t)).OrderBy(x => x).ToList();
+                tSelector.ItemsSource = ((IronPython.Runtime.PythonList)CrossSectionView.md[0]).Cast<dynamic>().Select(p => p.TIME).Distinct().Select(t => Double.Parse((string)t)).OrderBy(x => x).ToList();
             }
         }
 

@@ -92,7 +92,7 @@ namespace GartaLia.Views
             switch (project.SelectedChart)
             {
                 case HistogramTypeEnum.Time:
-                case HistogramTypeEnum.Hour:
+                case HistogramTypeEnum.Step:
                     return string.Format("{0} ({1}={2})", project.SelectedMonitor.Value, project.SelectedChart, project.SelectedStepTime);
                 default:
                     return string.Format("{0} ({1})", project.SelectedMonitor.Value, project.SelectedChart);

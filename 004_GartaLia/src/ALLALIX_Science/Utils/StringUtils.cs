@@ -8,7 +8,7 @@ namespace GartaLia.Utils
 {
     public static class StringUtils
     {
-        public static List<string> InpToSrc(List<string> Inp, string MarkOpen, string MarkAppend, string MarkClose)
+        public static List<string> InpToSrc(this List<string> Inp, string MarkOpen, string MarkAppend, string MarkClose)
         {
             var Res = new List<string>();
             var CategoryPattern = $"{Regex.Escape(MarkOpen)}({Regex.Escape(MarkAppend)}{{2,}})(\\s*\\S+?\\s*)+?{Regex.Escape(MarkClose)}";
@@ -50,7 +50,7 @@ namespace GartaLia.Utils
             return monitorLines;
         }
 
-        public static List<string> ModifyInpValues(List<string> Inp, string MarkOpen, string MarkAppend, string MarkClose, List<string> modifiedValues, string ccpPath)
+        public static List<string> ModifyInpValues(this List<string> Inp, string MarkOpen, string MarkAppend, string MarkClose, List<string> modifiedValues, string ccpPath)
         {
             var VariablePattern = $"{Regex.Escape(MarkOpen + MarkAppend)}[^{Regex.Escape(MarkOpen + MarkAppend)}]+{Regex.Escape(MarkClose)}\\s*[+-]?\\d*(\\.\\d*)?[Ee]?[+-]?\\d+";
             int valueIndex = 0;

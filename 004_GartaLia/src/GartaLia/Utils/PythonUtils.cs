@@ -29,7 +29,7 @@ namespace GartaLia.Utils
             return py.map_candidates_to_mse(xmlPath, outputs);
         }
 
-        public static List GetCrossSectionAtTime(dynamic locations, double time, string outputs, dynamic meas)
+        public static PythonList GetCrossSectionAtTime(dynamic locations, double time, string outputs, dynamic meas)
         {
             dynamic py = pyEngine.ExecuteFile("VariationUtils/utils/monitoring_utils.py");
             return py.cross_section_at_time( locations, time, outputs, meas);

@@ -6,7 +6,7 @@ using GartaLia.CommonModels;
 
 namespace GartaLia.Utils
 {
-    public class RandomFieldsParsingUtils
+    public static class RandomFieldsParsingUtils
     {
         private static readonly NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
 
@@ -37,7 +37,7 @@ namespace GartaLia.Utils
             return new KeyValuePair<List<int>, List<double>>(ints, values);
         }
 
-        public static Dictionary<List<int>, List<double>> ParseOutFile(List<string> toParse)
+        public static Dictionary<List<int>, List<double>> ParseOutFile(this List<string> toParse)
         {
             int startIndex = toParse.IndexOf("Output data for request: REFERENCE_IP_COORDINATES");
             return toParse.
@@ -110,7 +110,7 @@ namespace GartaLia.Utils
         // adds new variables defines as list of multiplied parameters to dictionary from output file
         // id specify group and element, default means all elements
         public static List<List<string>> AddToMatched(
-            Dictionary<List<int>, List<double>> dict, List<string> variableNames,
+            this Dictionary<List<int>, List<double>> dict, List<string> variableNames,
             List<List<List<double>>> toConvert, int id = -1)
         {
             logger.Debug("Adding random field values started");

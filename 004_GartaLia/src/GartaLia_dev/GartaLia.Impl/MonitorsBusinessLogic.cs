@@ -9,7 +9,7 @@ using NLog;
 
 namespace GartaLia.Impl
 {
-    public class MonitorsBusinessLogic
+    public static class MonitorsBusinessLogic
     {
         static readonly Logger logger = LogManager.GetCurrentClassLogger();
         
@@ -29,7 +29,7 @@ namespace GartaLia.Impl
         private static readonly string nodeAtPattern = string.Format("{0}{1}", "node at ", @"\s*\S+");
         private static readonly string multinodeSelectionPattern = string.Format("{1}[^{1}]+{1}{2}{0}", "data list", "\"", @"\s*");
 
-        public static List<MonitorData> InpLinesToMonitorModels(List<string> inpLines)
+        public static List<MonitorData> InpLinesToMonitorModels(this List<string> inpLines)
         {
             logger.Debug("Parsing inp lines to Monitor models started");
 

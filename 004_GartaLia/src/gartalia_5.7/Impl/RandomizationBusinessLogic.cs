@@ -2,7 +2,7 @@ using NLog;
 using GartaLia.CommonModels;
 using GartaLia.Enums;
 using GartaLia.Utils;
-using GartaLia.Utils.FreetUtils;
+using static GartaLia.Utils.FreetUtils;
 using System;
 using System.Collections.Generic;
 using System.IO;

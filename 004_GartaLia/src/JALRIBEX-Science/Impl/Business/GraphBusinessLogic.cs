@@ -91,12 +91,12 @@ namespace GartaLia.Impl
             }
         }
 
-        public static void GenerateCrossSectionView(List csSeries, DiagramDataModel graphData)
+        public static void GenerateCrossSectionView(PythonList csSeries, DiagramDataModel graphData)
         {
             var allSeries = csSeries
                 .Where(i => ((PythonDictionary)i)["data"] != null)
                 .ToDictionary(i => ((PythonDictionary)i)["name"].ToString(),
-                i => ((List)((PythonDictionary)i)["data"]).Select(xy => ToXy((List)xy)).ToList());
+                i => ((PythonList)((PythonDictionary)i)["data"]).Select(xy => ToXy((PythonList)xy)).ToList());
             SetXyValuesAndAxis(graphData, allSeries);
 
             var lineSeries = allSeries.Select(
@@ -324,7 +324,7 @@ namespace GartaLia.Impl
             return (!double.IsNaN(x.Value) && yData.ContainsKey(x.Key) && !double.IsNaN(yData[x.Key])) ? new ObservablePoint(x.Value, yData[x.Key]) : null;
         }
 
-        private static ObservablePoint ToXy(List xy)
+        private static ObservablePoint ToXy(PythonList xy)
         {
             return new ObservablePoint(double.Parse(xy[0].ToString()), double.Parse(xy[1].ToString()));
         }
@@ -343,8 +343,8 @@ namespace GartaLia.Impl
 
         private static void SetXyValuesAndAxis<T>(DiagramDataModel graphData, Dictionary<T, List<ObservablePoint>> allSeries)
         {
-            graphData.XFactor = graphData.FlipAxisX = (allSeries.All(v => v.Value.All(p => p.X <= 0))) ? -1 : 1;
-            graphData.YFactor = graphData.FlipAxisY = (allSeries.All(v => v.Value.All(p => p.Y <= 0))) ? -1 : 1;
+            graphData.XFactor = (graphData.FlipAxisX = allSeries.All(v => v.Value.All(p => p.X <= 0))) ? -1 : 1;
+            graphData.YFactor = (graphData.FlipAxisY = allSeries.All(v => v.Value.All(p => p.Y <= 0))) ? -1 : 1;
 
             graphData.MinX = allSeries.Select(v => v.Value.Select(p => p.X).Min()).Min();
             graphData.MinY = allSeries.Select(v => v.Value.Select(p => p.Y).Min()).Min();

@@ -22,9 +22,9 @@ namespace GartaLia.Utils
             return null;
         }
 
-        public static string GetDescriptionValueByIndex(Enum en, int Index) => GetDescriptionValues(en)[Index];
+        public static string GetDescriptionValueByIndex(this Enum en, int Index) => GetDescriptionValues(en)[Index];
 
-        public static string GetDescription(Enum value)
+        public static string GetDescription(this Enum value)
         {
             string name = value.ToString();
             var attributes = (DescriptionAttribute[])value.GetType().GetField(name).GetCustomAttributes(typeof(DescriptionAttribute), false);

@@ -1,0 +1,96 @@
+// Stand-in for LiveCharts.Wpf, a chart renderer that can't be had here: a plain chart that draws its line
+// series as polylines and its heat series as squares, scaled to its size.
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using LiveCharts.Configurations;
+using LiveCharts.Defaults;
+
+namespace LiveCharts.Wpf
+{
+    public abstract class Series : FrameworkElement, ISeriesView
+    {
+        public static readonly DependencyProperty ValuesProperty = DependencyProperty.Register(nameof(Values), typeof(IEnumerable), typeof(Series));
+
+        public IEnumerable Values
+        {
+            get { return (IEnumerable)GetValue(ValuesProperty); }
+            set { SetValue(ValuesProperty, value); }
+        }
+
+        public string Title { get; set; }
+        public Brush Fill { get; set; }
+        public Brush Stroke { get; set; } = Brushes.SteelBlue;
+    }
+
+    public class LineSeries : Series
+    {
+        public Geometry PointGeometry { get; set; }
+        public double LineSmoothness { get; set; }
+    }
+
+    public class HeatSeries : Series
+    {
+    }
+
+    public static class DefaultGeometries
+    {
+        public static Geometry Circle { get; } = new EllipseGeometry(new Point(0, 0), 3, 3);
+    }
+
+    public class CartesianChart : Canvas
+    {
+        public static readonly DependencyProperty SeriesProperty = DependencyProperty.Register(nameof(Series), typeof(SeriesCollection), typeof(CartesianChart),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
+
+        public SeriesCollection Series
+        {
+            get { return (SeriesCollection)GetValue(SeriesProperty); }
+            set { SetValue(SeriesProperty, value); }
+        }
+
+        public CartesianChart()
+        {
+            ClipToBounds = true;
+            CompositionTarget.Rendering += (s, e) => InvalidateVisual();
+        }
+
+        protected override void OnRender(DrawingContext dc)
+        {
+            base.OnRender(dc);
+            var mapper = Series?.Configuration as CartesianMapper<ObservablePoint>;
+            var all = (Series ?? new SeriesCollection()).OfType<Series>().Concat(Children.OfType<Series>())
+                .Select(s => new { Series = s, Points = Points(s, mapper).ToList() }).ToList();
+            var points = all.SelectMany(s => s.Points).ToList();
+            if (points.Count == 0 || ActualWidth <= 0 || ActualHeight <= 0)
+                return;
+            double minX = points.Min(p => p.X), maxX = points.Max(p => p.X), minY = points.Min(p => p.Y), maxY = points.Max(p => p.Y);
+            double sx = ActualWidth / (maxX > minX ? maxX - minX : 1), sy = ActualHeight / (maxY > minY ? maxY - minY : 1);
+            foreach (var s in all)
+            {
+                var screen = s.Points.Select(p => new Point((p.X - minX) * sx, ActualHeight - (p.Y - minY) * sy)).ToList();
+                var pen = new Pen(s.Series.Stroke, 1.5);
+                if (s.Series is HeatSeries)
+                    screen.ForEach(p => dc.DrawRectangle(s.Series.Fill ?? s.Series.Stroke, null, new Rect(p.X - 4, p.Y - 4, 8, 8)));
+                else
+                    for (int i = 1; i < screen.Count; i++)
+                        dc.DrawLine(pen, screen[i - 1], screen[i]);
+            }
+        }
+
+        private static IEnumerable<Point> Points(Series series, CartesianMapper<ObservablePoint> mapper)
+        {
+            foreach (object value in series.Values ?? new object[0])
+            {
+                if (value is ObservablePoint o)
+                    yield return mapper == null ? new Point(o.X, o.Y) : new Point(mapper.XMapper(o), mapper.YMapper(o));
+                else if (value is HeatPoint h)
+                    yield return new Point(h.X, h.Y);
+            }
+        }
+    }
+}
