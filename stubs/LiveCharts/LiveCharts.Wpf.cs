@@ -12,9 +12,20 @@ using LiveCharts.Defaults;
 
 namespace LiveCharts.Wpf
 {
-    public abstract class Series : FrameworkElement, ISeriesView
+    /// <summary>Series drawn as a polyline; no WPF type in its members, so that code building it loads without WPF</summary>
+    public class LineSeries : ISeriesView
     {
-        public static readonly DependencyProperty ValuesProperty = DependencyProperty.Register(nameof(Values), typeof(IEnumerable), typeof(Series));
+        public IEnumerable Values { get; set; }
+        public string Title { get; set; }
+        public object Fill { get; set; }
+        public object PointGeometry { get; set; }
+        public double LineSmoothness { get; set; }
+    }
+
+    /// <summary>Series drawn as squares, placed in a chart as its child</summary>
+    public class HeatSeries : FrameworkElement, ISeriesView
+    {
+        public static readonly DependencyProperty ValuesProperty = DependencyProperty.Register(nameof(Values), typeof(IEnumerable), typeof(HeatSeries));
 
         public IEnumerable Values
         {
@@ -23,18 +34,7 @@ namespace LiveCharts.Wpf
         }
 
         public string Title { get; set; }
-        public Brush Fill { get; set; }
-        public Brush Stroke { get; set; } = Brushes.SteelBlue;
-    }
-
-    public class LineSeries : Series
-    {
-        public Geometry PointGeometry { get; set; }
-        public double LineSmoothness { get; set; }
-    }
-
-    public class HeatSeries : Series
-    {
+        public Brush Fill { get; set; } = Brushes.SteelBlue;
     }
 
     public static class DefaultGeometries
@@ -63,8 +63,8 @@ namespace LiveCharts.Wpf
         {
             base.OnRender(dc);
             var mapper = Series?.Configuration as CartesianMapper<ObservablePoint>;
-            var all = (Series ?? new SeriesCollection()).OfType<Series>().Concat(Children.OfType<Series>())
-                .Select(s => new { Series = s, Points = Points(s, mapper).ToList() }).ToList();
+            var all = (Series ?? new SeriesCollection()).Concat(Children.OfType<HeatSeries>())
+                .Select(s => new { Series = s, Points = Points((s as LineSeries)?.Values ?? (s as HeatSeries)?.Values, mapper).ToList() }).ToList();
             var points = all.SelectMany(s => s.Points).ToList();
             if (points.Count == 0 || ActualWidth <= 0 || ActualHeight <= 0)
                 return;
@@ -73,18 +73,18 @@ namespace LiveCharts.Wpf
             foreach (var s in all)
             {
                 var screen = s.Points.Select(p => new Point((p.X - minX) * sx, ActualHeight - (p.Y - minY) * sy)).ToList();
-                var pen = new Pen(s.Series.Stroke, 1.5);
-                if (s.Series is HeatSeries)
-                    screen.ForEach(p => dc.DrawRectangle(s.Series.Fill ?? s.Series.Stroke, null, new Rect(p.X - 4, p.Y - 4, 8, 8)));
+                var pen = new Pen(Brushes.SteelBlue, 1.5);
+                if (s.Series is HeatSeries heat)
+                    screen.ForEach(p => dc.DrawRectangle(heat.Fill, null, new Rect(p.X - 4, p.Y - 4, 8, 8)));
                 else
                     for (int i = 1; i < screen.Count; i++)
                         dc.DrawLine(pen, screen[i - 1], screen[i]);
             }
         }
 
-        private static IEnumerable<Point> Points(Series series, CartesianMapper<ObservablePoint> mapper)
+        private static IEnumerable<Point> Points(IEnumerable values, CartesianMapper<ObservablePoint> mapper)
         {
-            foreach (object value in series.Values ?? new object[0])
+            foreach (object value in values ?? new object[0])
             {
                 if (value is ObservablePoint o)
                     yield return mapper == null ? new Point(o.X, o.Y) : new Point(mapper.XMapper(o), mapper.YMapper(o));

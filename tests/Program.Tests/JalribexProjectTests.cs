@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using GartaLia.CommonModels;
 using GartaLia.Enums;
 using GartaLia.Impl;
@@ -49,7 +50,7 @@ namespace Program.Tests
         public void ProjectsAreListedOpenedSavedAndDeleted()
         {
             var project = ProjectTestHelper.NewProject();
-            ProjectsViewModel.CachedProjects = FileUtils.LoadAndParseAllProjectFiles();
+            ProjectTestHelper.CachedProjects(1);
             var projects = new ProjectsViewModel("Open");
             Assert.Single(projects.Projects);
             projects.SelectedProject = projects.Projects[0];
@@ -59,10 +60,10 @@ namespace Program.Tests
 
             opened.Comments = "saved";
             FileUtils.DumpProjectDataToFile(opened, false);
-            Assert.Equal("saved", FileUtils.LoadAndParseAllProjectFiles().Single().Comments);
+            Assert.Equal("saved", ProjectTestHelper.CachedProjects(1).Single().Comments);
 
             FileUtils.DeleteProject(opened.AbsoluteProjectPath);
-            Assert.Empty(FileUtils.LoadAndParseAllProjectFiles());
+            Assert.Empty(ProjectTestHelper.CachedProjects(0));
         }
 
         [Fact]

@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using GartaLia.CommonModels;
 using GartaLia.Impl;
+using GartaLia.Utils;
+using GartaLia.ViewModels;
 
 namespace Program.Tests
 {
@@ -21,14 +25,35 @@ namespace Program.Tests
             string error = null;
             if (!ProjectFilesBusinessLogic.InitializeProjectDirectory(project, ref error))
                 throw new InvalidOperationException(error);
+            Settle();
             return project;
+        }
+
+        /// <summary>The project list as the program caches it, read once the background reading that follows each save settled</summary>
+        public static List<ProjectMetadata> CachedProjects(int expectedCount)
+        {
+            List<ProjectMetadata> projects = null;
+            for (int i = 0; i < 10 && (projects == null || projects.Count != expectedCount); i++)
+            {
+                Settle();
+                projects = FileUtils.LoadAndParseAllProjectFiles();
+            }
+            return ProjectsViewModel.CachedProjects = projects;
         }
 
         public static ProjectMetadata ImportedProject()
         {
             var project = NewProject();
             ProjectFilesBusinessLogic.OnImportInpFile(DataFile("beam.inp"), project);
+            Settle();
             return project;
+        }
+
+        /// <summary>Each save re-reads the project list in the background (FileUtils.AsyncCacheProjectList), holding
+        /// project.meta open a moment: the next save waits for it as a user would.</summary>
+        public static void Settle()
+        {
+            Thread.Sleep(300);
         }
     }
 }

@@ -46,7 +46,7 @@ namespace GartaLia.Impl
             {
                 if (fileLines[i].Contains("ELEMENT GROUP") && Regex.IsMatch(fileLines[i], string.Format(matchMaterialRegex, baseValue)))
                 {
-                    fileLines[i] = fileLines[i].Replace(baseValue.ToString(), newId.ToString());
+                    fileLines[i] = Regex.Replace(fileLines[i], string.Format(matchMaterialRegex, baseValue), "MATERIAL " + newId + " ");
                 }
             }
         }
