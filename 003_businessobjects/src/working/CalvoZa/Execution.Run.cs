@@ -54,7 +54,7 @@ namespace AtenaStudio_CoreInterface
 		{
 			Stop(StopExecutionMethod.Immediately);
 			setExecutionStateAndPulse(state == ExecutionState.Paused ? ExecutionState.Running : state);
-			if (workingThread != null && workingThread.IsAlive)
+			if (workingThread != null && workingThread.IsAlive && workingThread != System.Threading.Thread.CurrentThread)
 				workingThread.Join();
 			currentFEModel = null;
 		}
