@@ -50,20 +50,22 @@ namespace Program.Tests
         public void ProjectsAreListedOpenedSavedAndDeleted()
         {
             var project = ProjectTestHelper.NewProject();
-            ProjectTestHelper.CachedProjects(1);
+            var cached = ProjectTestHelper.LoadProjects(1);
+            ProjectsViewModel.CachedProjects = cached;
             var projects = new ProjectsViewModel("Open");
+            ProjectsViewModel.CachedProjects = cached;
             Assert.Single(projects.Projects);
             projects.SelectedProject = projects.Projects[0];
             var opened = FileUtils.DeepClone(projects.FindSelectedProject());
             Assert.Equal(project, opened);
-            Assert.NotSame(ProjectsViewModel.CachedProjects[0], opened);
+            Assert.NotSame(cached[0], opened);
 
             opened.Comments = "saved";
             FileUtils.DumpProjectDataToFile(opened, false);
-            Assert.Equal("saved", ProjectTestHelper.CachedProjects(1).Single().Comments);
+            Assert.Equal("saved", ProjectTestHelper.LoadProjects(1).Single().Comments);
 
             FileUtils.DeleteProject(opened.AbsoluteProjectPath);
-            Assert.Empty(ProjectTestHelper.CachedProjects(0));
+            Assert.Empty(ProjectTestHelper.LoadProjects(0));
         }
 
         [Fact]

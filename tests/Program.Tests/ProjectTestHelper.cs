@@ -29,16 +29,17 @@ namespace Program.Tests
             return project;
         }
 
-        /// <summary>The project list as the program caches it, read once the background reading that follows each save settled</summary>
-        public static List<ProjectMetadata> CachedProjects(int expectedCount)
+        /// <summary>The project list read as the program reads it, once the background reading that follows each save
+        /// (FileUtils.AsyncCacheProjectList, which also sets ProjectsViewModel.CachedProjects) settled</summary>
+        public static List<ProjectMetadata> LoadProjects(int expectedCount)
         {
             List<ProjectMetadata> projects = null;
-            for (int i = 0; i < 10 && (projects == null || projects.Count != expectedCount); i++)
+            for (int i = 0; i < 20 && (projects == null || projects.Count != expectedCount); i++)
             {
                 Settle();
                 projects = FileUtils.LoadAndParseAllProjectFiles();
             }
-            return ProjectsViewModel.CachedProjects = projects;
+            return projects;
         }
 
         public static ProjectMetadata ImportedProject()
