@@ -152,21 +152,19 @@ namespace NMDNET
             }
             for (int r = 0; r < n; r++)
                 de[free[r]] = a[r, n] / a[r, r];
+            double[] achieved = new double[6];
             for (int i = 0; i < 6; i++)
             {
-                double s = 0;
-                for (int j = 0; j < 6; j++) s += d[i, j] * de[j];
-                if (strainGiven[i]) ds[i] = s;
+                for (int j = 0; j < 6; j++) achieved[i] += d[i, j] * de[j];
+                if (strainGiven[i]) ds[i] = achieved[i];
                 point->Strain[i] += de[i];
                 point->Stress[i] += ds[i];
             }
             for (int i = 0; i < map.Length; i++)
             {
-                double achieved = 0;
-                for (int j = 0; j < 6; j++) achieved += d[map[i], j] * de[j];
                 epsResult[i] = de[map[i]];
                 sigResult[i] = ds[map[i]];
-                stressError[i] = ds[map[i]] - achieved;
+                stressError[i] = ds[map[i]] - achieved[map[i]];
             }
             return true;
         }
