@@ -33,8 +33,6 @@ namespace CalvoZa
 				_errorMsg = error;
 				return false;
 			}
-			if (_FEModel_ptr == null)
-				_FEModel_ptr = NativeCore.CreateFEModel();
 			_materialPoint_ptr = MaterialCore.CreateMaterPoint(_material_ptr, _problemSize);
 			switch (_problemSize)
 			{
@@ -49,12 +47,10 @@ namespace CalvoZa
 		}
 
 		/// <summary>
-		/// Adds a function to the task's model
+		/// Adds a function to the task's model; the material models of the core stand-in use none
 		/// </summary>
-		unsafe public bool addFunction(int id, string name, string type, string details)
+		public bool addFunction(int id, string name, string type, string details)
 		{
-			if (_FEModel_ptr == null)
-				_FEModel_ptr = NativeCore.CreateFEModel();
 			return true;
 		}
 
