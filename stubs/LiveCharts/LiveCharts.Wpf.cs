@@ -2,7 +2,7 @@
 // series as polylines and its heat series as squares, scaled to its size.
 using System.Collections;
 using System.Collections.Generic;
-using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -25,7 +25,8 @@ namespace LiveCharts.Wpf
     /// <summary>Series drawn as squares, placed in a chart as its child</summary>
     public class HeatSeries : FrameworkElement, ISeriesView
     {
-        public static readonly DependencyProperty ValuesProperty = DependencyProperty.Register(nameof(Values), typeof(IEnumerable), typeof(HeatSeries));
+        public static readonly DependencyProperty ValuesProperty = DependencyProperty.Register(nameof(Values), typeof(IEnumerable), typeof(HeatSeries),
+            new PropertyMetadata(null, (d, e) => ((HeatSeries)d).ValuesReplaced(e)));
 
         public IEnumerable Values
         {
@@ -35,6 +36,17 @@ namespace LiveCharts.Wpf
 
         public string Title { get; set; }
         public Brush Fill { get; set; } = Brushes.SteelBlue;
+
+        private void ValuesReplaced(DependencyPropertyChangedEventArgs e)
+        {
+            CartesianChart.Watch(e, RedrawChart);
+            RedrawChart(this, null);
+        }
+
+        private void RedrawChart(object sender, PropertyChangedEventArgs e)
+        {
+            (Parent as UIElement)?.InvalidateVisual();
+        }
     }
 
     public static class DefaultGeometries
@@ -45,7 +57,7 @@ namespace LiveCharts.Wpf
     public class CartesianChart : Canvas
     {
         public static readonly DependencyProperty SeriesProperty = DependencyProperty.Register(nameof(Series), typeof(SeriesCollection), typeof(CartesianChart),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender, (d, e) => Watch(e, ((CartesianChart)d).Redraw)));
 
         public SeriesCollection Series
         {
@@ -56,7 +68,18 @@ namespace LiveCharts.Wpf
         public CartesianChart()
         {
             ClipToBounds = true;
-            CompositionTarget.Rendering += (s, e) => InvalidateVisual();
+        }
+
+        /// <summary>Redraws when the values or series collection of a property changes (items, mapper)</summary>
+        internal static void Watch(DependencyPropertyChangedEventArgs e, PropertyChangedEventHandler redraw)
+        {
+            if (e.OldValue is INotifyPropertyChanged old) old.PropertyChanged -= redraw;
+            if (e.NewValue is INotifyPropertyChanged now) now.PropertyChanged += redraw;
+        }
+
+        private void Redraw(object sender, PropertyChangedEventArgs e)
+        {
+            InvalidateVisual();
         }
 
         protected override void OnRender(DrawingContext dc)

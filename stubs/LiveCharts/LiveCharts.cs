@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 
 namespace LiveCharts
 {
@@ -26,8 +27,18 @@ namespace LiveCharts
 
     public class SeriesCollection : ObservableCollection<ISeriesView>
     {
-        /// <summary>Mapper from a point to its drawn x, y</summary>
-        public object Configuration { get; set; }
+        private object configuration;
+
+        /// <summary>Mapper from a point to its drawn x, y; setting it notifies, so that the chart redraws</summary>
+        public object Configuration
+        {
+            get { return configuration; }
+            set
+            {
+                configuration = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(Configuration)));
+            }
+        }
 
         public void AddRange(IEnumerable<ISeriesView> series)
         {
