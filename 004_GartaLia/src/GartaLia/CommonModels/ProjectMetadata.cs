@@ -65,7 +65,7 @@ namespace GartaLia.CommonModels
 
         public bool ValidateInpFileExists()
         {
-            return InpFileExists = File.Exists(ProjectFile(".inp"));
+            return InpFileExists = File.Exists(Path.Combine(AbsoluteProjectPath ?? string.Empty, BaseName + ".inp"));
         }
 
         public bool ValidateIpCoordinatesLoaded()
@@ -98,11 +98,6 @@ namespace GartaLia.CommonModels
         public override int GetHashCode()
         {
             return (ProjectName ?? string.Empty).GetHashCode() ^ (AbsoluteProjectPath ?? string.Empty).GetHashCode();
-        }
-
-        private string ProjectFile(string extension)
-        {
-            return Path.Combine(AbsoluteProjectPath ?? string.Empty, BaseName + extension);
         }
     }
 }
