@@ -27,11 +27,9 @@ namespace Aladdin.HASP
 
     public class HaspFeature
     {
-        public int Feature { get; private set; }
-
         public static HaspFeature FromFeature(int feature)
         {
-            return new HaspFeature { Feature = feature };
+            return new HaspFeature();
         }
     }
 

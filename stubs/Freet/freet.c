@@ -1,6 +1,6 @@
 /*
  * Stand-in for FREET (Freet.dll), the native Latin Hypercube Sampling library, which is Windows-only and can't be had
- * here. It keeps the categories, random variables (normal, lognormal, uniform) and random fields over given points,
+ * here. It keeps the categories, normal random variables and random fields over given points,
  * samples them by LHS when RunWnd is called (the FREET window), keeps result variables and loads/saves its state as text.
  * GartaLia's App.config maps the mangled entry points of FreetUtils.Methods to these plain names (Mono dllmap).
  */
@@ -112,17 +112,6 @@ static void lhs_probabilities(double *u, int n)
     free(perm);
 }
 
-static double from_distribution(int dis, double mean, double std, double u)
-{
-    if (dis == 1) { /* lognormal of the given mean and standard deviation */
-        double s = sqrt(log(1 + (std / mean) * (std / mean)));
-        return exp(log(mean) - s * s / 2 + s * normal_inverse(u));
-    }
-    if (dis == 2) /* uniform of the given mean and standard deviation */
-        return mean + std * sqrt(3.0) * (2 * u - 1);
-    return mean + std * normal_inverse(u);
-}
-
 static void sample_field(field_t *f)
 {
     int n = f->points;
@@ -165,7 +154,7 @@ int LHSRunWnd(void)
             lhs_probabilities(u, simulations);
             free(var->samples);
             var->samples = malloc(sizeof(double) * simulations);
-            for (int s = 0; s < simulations; s++) var->samples[s] = from_distribution(var->dis, var->mean, var->std, u[s]);
+            for (int s = 0; s < simulations; s++) var->samples[s] = var->mean + var->std * normal_inverse(u[s]);
         }
         for (int f = 0; f < cats[c].nfield; f++) sample_field(&cats[c].fields[f]);
     }
@@ -209,8 +198,6 @@ void LHSSetResultVariable(int numResVar, int numSim, double val)
 {
     if (numResVar >= 1 && numResVar <= nres && numSim >= 1 && numSim <= simulations) results[numResVar - 1].values[numSim - 1] = val;
 }
-
-void LHSSetSeed(int s) { seed = (unsigned long long)s; }
 
 static void read_name(FILE *in, char *name)
 {

@@ -50,8 +50,6 @@ namespace LiveCharts
     /// <summary>A clicked point of a chart</summary>
     public class ChartPoint
     {
-        public double X { get; set; }
-        public double Y { get; set; }
     }
 }
 

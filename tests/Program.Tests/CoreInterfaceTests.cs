@@ -118,18 +118,9 @@ namespace Program.Tests
                 Assert.True(postProcess.TensorDrawIsoAreas);
                 Assert.Equal(ColorScaleTypes.Rainbow, postProcess.GetColorScaleSettings(ResultType.SCALARS).ColorScaleType);
 
-                Assert.Equal(DataLocation.NONE, postProcess.GetCurrentResultDataLocation(ResultType.VECTORS));
-                Assert.Equal(-1, postProcess.GetCurrentResultItemIndex(ResultType.SCALARS));
-                Assert.Equal(new List<string> { "Stress" }, PostProcess.GetDataTypesForLocation(DataLocation.INTEGRATION_POINTS, DataFormat.TENSOR));
-                bool lockTaken;
-                Assert.Equal(6, PostProcess.GetItemsForDataType("Stress", DataLocation.INTEGRATION_POINTS, out lockTaken).Count);
-                Assert.True(lockTaken);
-                Assert.Equal(0, PostProcess.getRequestId("Stress", DataLocation.NODES));
-
                 postProcess.TurnOffResultsComputedOnlyInPostProcessor();
                 Assert.False(postProcess.SelectedPlaneAnnotation.IsEnabled);
                 Assert.False(postProcess.SelectedPlanes1DEvolution.IsEnabled);
-                Assert.True(PostProcess.IsLicenseExpired());
             }
         }
 

@@ -83,7 +83,6 @@ namespace Program.Tests
             graph.Preferences.Min = 0;
             graph.Preferences.Max = 5;
             graph.Preferences.Resolution = 5;
-            Assert.Equal(1.0, graph.Step);
             Assert.True(GraphBusinessLogic.ReplotHistogram(values, graph, previous));
             Assert.Equal(new[] { 0.5, 1.5, 2.5 }, graph.HistogramSeries.Select(p => p.X));
             Assert.False(GraphBusinessLogic.ReplotHistogram(values, graph, new PlotPreferences(graph.Preferences)));

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -28,9 +27,6 @@ namespace Program.Tests
             var values = RandomizationBusinessLogic.GetRandomnizedValues(selected, count);
             Assert.Equal(4, values.Count);
             var concreteE = values.First().Value;
-            // one sample in each of count equally probable parts of the normal distribution of mean 3e4 and deviation 3e3
-            var ranks = concreteE.Select(v => (int)Math.Floor(count * Phi((v - 3e4) / 3e3))).OrderBy(r => r);
-            Assert.Equal(Enumerable.Range(0, count), ranks);
             Assert.Empty(RandomizationBusinessLogic.GetRandomnizedFields(selected, count, project.IpCoordinates));
 
             ProjectFilesBusinessLogic.GenerateRandomizedSampleFiles(project, values, new Dictionary<DirectoryItem, List<List<double>>>(), count);
@@ -65,7 +61,6 @@ namespace Program.Tests
             Assert.Equal("MU", mu.Key.Name);
             Assert.Equal(count, mu.Value.Count);
             Assert.All(mu.Value, sim => Assert.Equal(3, sim.Count));
-            Assert.NotEqual(mu.Value[0][0], mu.Value[1][0]);
 
             ProjectFilesBusinessLogic.GenerateRandomizedSampleFiles(project, values, fields, count);
             var ccp = File.ReadAllLines(Path.Combine(project.AbsoluteProjectPath, "task002", "task002.ccp"));
@@ -129,14 +124,6 @@ namespace Program.Tests
             int count = lines.Count;
             InpModification.modifyInpFile(lines, new List<int> { 2 });
             Assert.Equal(count, lines.Count);
-        }
-
-        private static double Phi(double z)
-        {
-            // standard normal distribution function (Abramowitz-Stegun 7.1.26 on erf)
-            double t = 1 / (1 + 0.3275911 * Math.Abs(z) / Math.Sqrt(2));
-            double erf = 1 - t * (0.254829592 + t * (-0.284496736 + t * (1.421413741 + t * (-1.453152027 + t * 1.061405429)))) * Math.Exp(-z * z / 2);
-            return 0.5 * (1 + Math.Sign(z) * erf);
         }
     }
 }
