@@ -1,7 +1,8 @@
 // Stand-in for the Atena native core (solver, material library, OpenGL post-processor), which is a host program
 // that can't be had here. It holds the native structs the managed layer points at and the functions it calls:
-// a material point of isotropic linear elasticity (CC3DElastIsotropic), a result model for the post-processor,
-// a solver run of an .inp that writes its output files. Renderer calls draw nothing; the licence always reports expired.
+// a material point of isotropic linear elasticity (CC3DElastIsotropic), a model's functions (the elastic material uses
+// none), a result model for the post-processor, a solver run of an .inp that writes its output files. Renderer calls
+// draw nothing; the licence always reports expired.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -48,6 +49,9 @@ public static unsafe class NativeCore
         new[] { "INTEGRATION_POINTS", "TENSOR", "Stress", "sigma_xx", "sigma_yy", "sigma_zz", "tau_xy", "tau_yz", "tau_xz" },
     };
 
+    /// <summary>Ids of the functions defined in each model</summary>
+    private static readonly Dictionary<IntPtr, HashSet<int>> functionIds = new Dictionary<IntPtr, HashSet<int>>();
+
     public static byte IsLicenseExpired() { return 1; }
 
     public static void SetupTestModelImmediate() { }
@@ -79,8 +83,19 @@ public static unsafe class NativeCore
         model->PointCount++;
     }
 
+    /// <summary>Defines a function of the model; each id is defined once.</summary>
+    public static bool AddFunction(CCFEModel* model, int id, string name, string type, string details, out string error)
+    {
+        HashSet<int> ids;
+        if (!functionIds.TryGetValue((IntPtr)model, out ids))
+            functionIds[(IntPtr)model] = ids = new HashSet<int>();
+        error = ids.Add(id) ? null : "Function " + id + " (" + name + ") is already defined";
+        return error == null;
+    }
+
     public static void ReleaseFEModel(CCFEModel* model)
     {
+        functionIds.Remove((IntPtr)model);
         if (model->Points != null)
             Marshal.FreeHGlobal((IntPtr)model->Points);
         Marshal.FreeHGlobal((IntPtr)model);

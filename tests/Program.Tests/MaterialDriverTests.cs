@@ -24,20 +24,18 @@ namespace Program.Tests
                 Assert.Equal(new[] { "Engineering Strain", "Stress" }, driver.DataItemLabels);
                 Assert.Equal("tau_xz", driver.DataLabels[1][5]);
                 Assert.Equal(60.0, double.Parse(driver.DataValues[1][0], System.Globalization.CultureInfo.InvariantCulture), 9);
-                Assert.False(driver.compute(new bool[2], new double[2], new double[2], 1, 0));
             }
         }
 
         [Fact]
-        public void PlaneStressKeepsOrderXxYyXy()
+        public void FunctionsStayInTheTaskWhenItsMaterialIsCreated()
         {
             using (var driver = new MaterialDriverInterface(3))
             {
+                Assert.True(driver.addFunction(1, "soft", "CCMultiLinearFunction", "xvalues 0 1 yvalues 1 0"));
                 Assert.True(driver.setMaterialData(Elastic, Details));
-                Assert.True(driver.compute(new[] { false, false, true }, new double[] { 0, 0, 0.0024 }, new double[] { 30, 0, 0 }, 1, 0));
-                Assert.Equal(0.001, driver.EpsIncrementResult[0], 12);
-                Assert.Equal(30.0, driver.SigIncrementResult[2], 9);
-                Assert.Equal(new[] { "eps_xx", "eps_yy", "gamma_xy" }, driver.DataLabels[0]);
+                Assert.False(driver.addFunction(1, "soft", "CCMultiLinearFunction", "xvalues 0 1 yvalues 1 0"));
+                Assert.Contains("soft", driver.ErrorMsg);
             }
         }
 

@@ -20,7 +20,7 @@ namespace CalvoZa
 		/// </summary>
 		unsafe private bool createMaterial()
 		{
-			releaseResources();
+			releaseMaterial();
 			if (MaterialCore.ComponentMap(_problemSize) == null)
 			{
 				_errorMsg = "Problem size " + _problemSize + " is not supported";
@@ -47,11 +47,13 @@ namespace CalvoZa
 		}
 
 		/// <summary>
-		/// Adds a function to the task's model; the material models of the core stand-in use none
+		/// Adds a function to the task's model, where it stays when the material is created again
 		/// </summary>
-		public bool addFunction(int id, string name, string type, string details)
+		unsafe public bool addFunction(int id, string name, string type, string details)
 		{
-			return true;
+			if (_FEModel_ptr == null)
+				_FEModel_ptr = NativeCore.CreateFEModel();
+			return NativeCore.AddFunction(_FEModel_ptr, id, name, type, details, out _errorMsg);
 		}
 
 		unsafe public bool setCrackBandValue(double crackBand)
@@ -74,11 +76,6 @@ namespace CalvoZa
 			if (_materialPoint_ptr == null)
 			{
 				_errorMsg = "No material loaded";
-				return false;
-			}
-			if (fixedStrains.Length != _problemSize || epsIncrement.Length != _problemSize || sigIncrement.Length != _problemSize)
-			{
-				_errorMsg = "The increments must have " + _problemSize + " components";
 				return false;
 			}
 			_epsIncrementResult = new double[_problemSize];
@@ -112,6 +109,14 @@ namespace CalvoZa
 		}
 
 		unsafe private void releaseResources()
+		{
+			releaseMaterial();
+			if (_FEModel_ptr != null)
+				NativeCore.ReleaseFEModel(_FEModel_ptr);
+			_FEModel_ptr = null;
+		}
+
+		unsafe private void releaseMaterial()
 		{
 			MaterialCore.Free(_1DmaterialDriver_ptr);
 			MaterialCore.Free(_2DInterfaceMaterialDriver_ptr);

@@ -16,9 +16,9 @@ namespace NewMaterialDriver
         public AddStepDialog(MainWindow window)
         {
             InitializeComponent();
-            this.DataContext = this;
             NumberOfSteps = 1;
             BaseStepIndex = window.Logic.CurrentStepSelectedIndex + 1;
+            this.DataContext = this;
         }
 
         private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)

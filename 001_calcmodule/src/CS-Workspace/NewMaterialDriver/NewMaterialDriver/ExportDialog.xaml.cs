@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Microsoft.Win32;
 
 namespace NewMaterialDriver
 {
@@ -18,10 +17,10 @@ namespace NewMaterialDriver
         public ExportDialog(MainWindow window)
         {
             InitializeComponent();
-            this.DataContext = this;
             FileAddress = window.Logic.GetExportFileDefaultAddress();
             ShowStepNumbers = true;
             IncludeMaterialInfo = true;
+            this.DataContext = this;
             SelectedColumnStrings = new List<string>();
 
             List<MaterialData> dataItems = window.Logic.AreAnyStepsSolved() ?
@@ -30,17 +29,6 @@ namespace NewMaterialDriver
                 foreach (MaterialDataItem mdi in md.Values)
                     if (mdi.IsNumeric)
                         ColumnsListBox.Items.Add("--" + md.Name + "/" + mdi.Name);
-        }
-
-        private void BrowseButton_Click(object sender, RoutedEventArgs e)
-        {
-            SaveFileDialog dialog = new SaveFileDialog { FileName = FileAddress, Filter = "Text file (*.txt)|*.txt" };
-            if (dialog.ShowDialog() == true)
-            {
-                FileAddress = dialog.FileName;
-                this.DataContext = null;
-                this.DataContext = this;
-            }
         }
 
         private void OKButton_Click(object sender, RoutedEventArgs e)

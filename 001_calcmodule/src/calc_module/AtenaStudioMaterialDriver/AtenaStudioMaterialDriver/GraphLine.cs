@@ -222,6 +222,7 @@ namespace NewMaterialDriver
         {
             xvalues.Clear();
             yvalues.Clear();
+            steps.Clear();
         }
 
         private void UpdateDataOnX()

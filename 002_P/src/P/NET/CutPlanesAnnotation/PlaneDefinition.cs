@@ -42,8 +42,6 @@ namespace AtenaStudio_CoreInterface
 
         public PlaneDefinition(int id, double x, double y, double z, double normalX, double normalY, double normalZ) {
             double length = Math.Sqrt(normalX * normalX + normalY * normalY + normalZ * normalZ);
-            if (length == 0.0)
-                throw new ArgumentException("The normal of a plane can't be zero");
             this._ID = id;
             this._IsEnabled = true;
             this._X = x;

@@ -199,6 +199,7 @@ namespace NewMaterialDriver
         this.CreateBasicStep();
         this.currentStepSelectedIndex = 0;
         this.UpdateWindowToCurrentStep();
+        this.UpdateWindowToNewMaterial();
       }
     }
 
@@ -757,15 +758,20 @@ namespace NewMaterialDriver
         batch += KEYWORDS[IDEALIZATION_KEY] +
           " " + this.wrapper.Idealization + " ";
       }
-      //number of components - constant
-      batch += KEYWORDS[NUM_COMPONENTS_KEY] + " " + 6 + "\n";
+      //number of components
+      batch += KEYWORDS[NUM_COMPONENTS_KEY] + " " + (int)this.problemType + "\n";
+      if (this.wrapper.CrackBandValue > 0)
+      {
+        batch += KEYWORDS[CRACK_BAND_KEY] + " " +
+          this.wrapper.CrackBandValue.ToString(new CultureInfo("en-US")) + "\n";
+      }
 
       foreach (Function function in this.wrapper.Functions)
       {
         batch += KEYWORDS[FUNCTION_KEY] + " ";
         batch += KEYWORDS[FUNCTION_ID_KEY] + " " + function.Id + " " +
-          KEYWORDS[FUNCTION_NAME_KEY] + " " + function.Name;
-        batch += " " + KEYWORDS[FUNCTION_TYPE_KEY] + " " + function.Type;
+          KEYWORDS[FUNCTION_NAME_KEY] + " \"" + function.Name + "\"";
+        batch += " " + KEYWORDS[FUNCTION_TYPE_KEY] + " \"" + function.Type + "\"";
         batch += " " + function.Details;
         batch += "\n";
       }
