@@ -19,13 +19,14 @@ namespace Program.Tests
             var project = ProjectTestHelper.ImportedProject();
             var freetPath = Path.Combine(project.AbsoluteProjectPath, "task.fre");
             RandomizationBusinessLogic.LoadFileToFreet(freetPath);
+            project.ProjectVariables[1].DataItems[1].IsSelected = false;
             var selected = RandomizationBusinessLogic.SortVariablesAndLoadToFreet(VariablesBusinessLogic.LoadProjectVariables(project), project.IpCoordinates);
             int count = RandomizationBusinessLogic.ExecuteFreetAndReturnSimulationCount(freetPath);
             Assert.True(count > 1);
             Assert.True(File.Exists(freetPath.Replace(".fre", "_bkp.fre")));
 
             var values = RandomizationBusinessLogic.GetRandomnizedValues(selected, count);
-            Assert.Equal(4, values.Count);
+            Assert.Equal(3, values.Count);
             var concreteE = values.First().Value;
             Assert.Empty(RandomizationBusinessLogic.GetRandomnizedFields(selected, count, project.IpCoordinates));
 
@@ -37,6 +38,9 @@ namespace Program.Tests
             Assert.True(File.Exists(Path.Combine(project.AbsoluteProjectPath, "task" + count.ToString("000") + ".src")));
             Assert.True(project.ValidateRandomizedInputExists());
             Assert.Contains("mat_Steel_E_v" + count, File.ReadAllText(Path.Combine(project.AbsoluteProjectPath, "task_variation_model.atnxml")));
+            Assert.Equal(new[] { "E", "F" }, project.ProjectVariables[1].DataItems.Select(v => v.Name));
+            Assert.Equal(new List<string> { "  FORCE /*#Fx*/ 0.7 /*#Fy*/ -11" },
+                new List<string> { "  FORCE /*#Fx*/ 0.5 /*#Fy*/ -10.5" }.ModifyInpValues("/*", "#", "*/", new List<string> { "0.7", "-11" }, null));
 
             // the count comes from the FREET file saved before
             File.WriteAllText(freetPath, File.ReadAllText(freetPath).Replace("SIMULATIONS " + count, "SIMULATIONS 4"));

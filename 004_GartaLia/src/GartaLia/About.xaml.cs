@@ -8,12 +8,9 @@ namespace GartaLia
     /// </summary>
     public partial class About : Window
     {
-        public string Version => "Version " + typeof(About).Assembly.GetName().Version;
-
         public About()
         {
             InitializeComponent();
-            DataContext = this;
         }
 
         private void ClickOk(object sender, RoutedEventArgs e)

@@ -26,6 +26,7 @@ namespace GartaLia
 
         public MainWindow()
         {
+            Application.Current.MainWindow = this;
             Login();
             InitializeComponent();
             InitMainView();
@@ -131,7 +132,7 @@ namespace GartaLia
         private void ClickCsvToXml(object sender, RoutedEventArgs e)
         {
             ProjectView.MonitorsData.ToList().ForEach(md =>
-                XmlMonitorUtils.WriteXML(XmlMonitorUtils.MonitorDataToMonitoringPoints(md.Value), Path.Combine(ProjectView.InpVariants[md.Key].Replace(".inp", string.Empty), "monitors.xml"), null));
+                XmlMonitorUtils.WriteXML(XmlMonitorUtils.MonitorDataToMonitoringPoints(md.Value), Path.Combine(ProjectView.InpVariants.TryGetValue(md.Key, out string inp) ? inp.Replace(".inp", string.Empty) : ProjectView.CurrentProject.AbsoluteProjectPath, "monitors.xml"), null));
         }
 
         private void ClickCrossSection(object sender, RoutedEventArgs e)

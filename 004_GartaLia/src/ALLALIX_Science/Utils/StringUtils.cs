@@ -94,11 +94,14 @@ namespace GartaLia.Utils
         {
             string valueString;
             var result = original;
+            int shift = 0;
             foreach (Match v in Regex.Matches(original, variablePattern))
             {
                 if ((valueString = ValidateAndExtractValue(v.Value, markClose)) != null)
                 {
-                    result = result.Replace(valueString, modifiedValues[index++]);
+                    int start = v.Index + v.Length - valueString.Length + shift;
+                    result = result.Remove(start, valueString.Length).Insert(start, modifiedValues[index]);
+                    shift += modifiedValues[index++].Length - valueString.Length;
                 }
             }
             return result;

@@ -54,7 +54,7 @@ namespace GartaLia.Utils
                     Name = m.Name,
                     MonitoredValue = new MonitoredValue_ { Objective = m.Value, Unit = m.Unit ?? string.Empty }
                 }).ToList(),
-                Material = RandomizationBusinessLogic.FlattenTree(project.ProjectVariables)
+                Material = RandomizationBusinessLogic.FlattenTree(FileUtils.DeepClone(project.ProjectVariables))
                             .Select(d => SelectorToMaterial(d)).ToList()
             };
             var X = new XmlSerializer(typeof(Project));
@@ -67,7 +67,7 @@ namespace GartaLia.Utils
         public static void WriteVariationXML(ProjectMetadata project, Dictionary<DirectoryItem, List<double>> variants, int sampleCount)
         {
             logger.Debug("Writing project {0} variants to XML started", project.Directory);
-            var selectedVariables = RandomizationBusinessLogic.FlattenTree(project.ProjectVariables);
+            var selectedVariables = RandomizationBusinessLogic.FlattenTree(FileUtils.DeepClone(project.ProjectVariables));
             var samples = new List<Sample>();
             for (int i = 0; i < sampleCount; i++)
                 samples.Add(WriteSampleInfo(project.BaseName, selectedVariables, variants, i));

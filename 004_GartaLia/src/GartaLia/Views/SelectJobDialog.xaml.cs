@@ -109,6 +109,7 @@ namespace GartaLia.Views
             if (project.Queue[location].Item2.Count == 0)
             {
                 project.Queue[location].Item1.Dispose();
+                project.Queue.Remove(location);
             }
             MessageBox.Show("Analysis completed", "JALRIBEX Science", MessageBoxButton.OK);
         }

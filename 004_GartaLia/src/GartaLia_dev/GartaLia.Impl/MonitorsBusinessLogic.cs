@@ -258,7 +258,7 @@ namespace GartaLia.Impl
             var node = ExtractNodeDescription(text);
 
             var nameStartIdx = id.LastIndexOf(valueString);
-            var name = 0 < nameStartIdx ? id.Substring(0, nameStartIdx).Replace(node, string.Empty).TrimEnd('_') : id;
+            var name = 0 < nameStartIdx ? Regex.Replace(id.Substring(0, nameStartIdx).TrimEnd('_'), "_" + Regex.Escape(node) + "$", string.Empty) : id;
 
             return new MonitorData { Id = id, Name = name, Value = valueString, Node = node };
         }
