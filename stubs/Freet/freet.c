@@ -12,7 +12,7 @@
 #define DEFAULT_SIMULATIONS 10
 #define NAME_LEN 256
 
-typedef struct { char name[NAME_LEN]; int dis; double mean, std; double *samples; } variable_t;
+typedef struct { char name[NAME_LEN]; double mean, std; double *samples; } variable_t;
 typedef struct { char name[NAME_LEN]; int points; double *coords, mean, std, dx, dy, dz; double *samples; } field_t;
 typedef struct { char name[NAME_LEN]; int nvar, nfield; variable_t *vars; field_t *fields; } category_t;
 typedef struct { char name[NAME_LEN]; double *values; } result_t;
@@ -61,7 +61,7 @@ void LHSSetRandomVariable(int numCat, int numVar, const char *name, double mean,
 {
     if (numCat < 1 || numCat > ncat || numVar < 1 || numVar > cats[numCat - 1].nvar) return;
     variable_t *v = &cats[numCat - 1].vars[numVar - 1];
-    copy_name(v->name, name); v->mean = mean; v->std = std; v->dis = dis;
+    copy_name(v->name, name); v->mean = mean; v->std = std;
 }
 
 void LHSSetRandomField(int numCat, int numField, const char *name, int numPoints, const double *points,
@@ -221,7 +221,7 @@ unsigned char LHSLoadFile(const char *name)
         else if (!strcmp(key, "SEED") && fscanf(in, "%d", &n) == 1) seed = (unsigned long long)n;
         else if (!strcmp(key, "CATEGORIES") && fscanf(in, "%d", &n) == 1) LHSSetCountCategories(n);
         else if (!strcmp(key, "CATEGORY") && fscanf(in, "%d %d %d", &c, &i, &n) == 3) { char nm[NAME_LEN]; read_name(in, nm); LHSSetCategory(c, i, n, nm); }
-        else if (!strcmp(key, "VARIABLE") && fscanf(in, "%d %d %d %lf %lf", &c, &i, &n, &a, &b) == 5) { char nm[NAME_LEN]; read_name(in, nm); LHSSetRandomVariable(c, i, nm, a, b, n); }
+        else if (!strcmp(key, "VARIABLE") && fscanf(in, "%d %d %lf %lf", &c, &i, &a, &b) == 4) { char nm[NAME_LEN]; read_name(in, nm); LHSSetRandomVariable(c, i, nm, a, b, 0); }
         else if (!strcmp(key, "FIELD") && fscanf(in, "%d %d %d %lf %lf %lf %lf %lf", &c, &i, &n, &a, &b, &x, &y, &z) == 8) {
             char nm[NAME_LEN]; read_name(in, nm);
             double *pts = malloc(sizeof(double) * 3 * (n > 0 ? n : 1));
@@ -245,7 +245,7 @@ void LHSSaveFile(const char *name)
     for (int c = 0; c < ncat; c++) {
         fprintf(out, "CATEGORY %d %d %d %s\n", c + 1, cats[c].nvar, cats[c].nfield, cats[c].name);
         for (int v = 0; v < cats[c].nvar; v++)
-            fprintf(out, "VARIABLE %d %d %d %.17g %.17g %s\n", c + 1, v + 1, cats[c].vars[v].dis, cats[c].vars[v].mean, cats[c].vars[v].std, cats[c].vars[v].name);
+            fprintf(out, "VARIABLE %d %d %.17g %.17g %s\n", c + 1, v + 1, cats[c].vars[v].mean, cats[c].vars[v].std, cats[c].vars[v].name);
         for (int f = 0; f < cats[c].nfield; f++) {
             field_t *fl = &cats[c].fields[f];
             fprintf(out, "FIELD %d %d %d %.17g %.17g %.17g %.17g %.17g %s\n", c + 1, f + 1, fl->points, fl->mean, fl->std, fl->dx, fl->dy, fl->dz, fl->name);
