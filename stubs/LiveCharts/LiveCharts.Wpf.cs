@@ -93,10 +93,10 @@ namespace LiveCharts.Wpf
                 return;
             double minX = points.Min(p => p.X), maxX = points.Max(p => p.X), minY = points.Min(p => p.Y), maxY = points.Max(p => p.Y);
             double sx = ActualWidth / (maxX > minX ? maxX - minX : 1), sy = ActualHeight / (maxY > minY ? maxY - minY : 1);
+            var pen = new Pen(Brushes.SteelBlue, 1.5);
             foreach (var s in all)
             {
                 var screen = s.Points.Select(p => new Point((p.X - minX) * sx, ActualHeight - (p.Y - minY) * sy)).ToList();
-                var pen = new Pen(Brushes.SteelBlue, 1.5);
                 if (s.Series is HeatSeries heat)
                     screen.ForEach(p => dc.DrawRectangle(heat.Fill, null, new Rect(p.X - 4, p.Y - 4, 8, 8)));
                 else
