@@ -72,6 +72,7 @@ namespace NewMaterialDriver
             originalMaterialDetails = materialDetails;
             originalMaterialName = materialName;
             originalCrackBandValue = crackBandValue;
+            CrackBandCB.IsChecked = originalCrackBandValue > 0;
         }
 
         private bool PerformMaterialChange()
@@ -79,7 +80,8 @@ namespace NewMaterialDriver
             // nothing changed
             if (materialName == originalMaterialName && 
                 materialDetails == originalMaterialDetails && 
-                crackBandValue == originalCrackBandValue)
+                crackBandValue == originalCrackBandValue &&
+                CrackBandCB.IsChecked.Value == originalCrackBandValue > 0)
             {
                 return true;
             }

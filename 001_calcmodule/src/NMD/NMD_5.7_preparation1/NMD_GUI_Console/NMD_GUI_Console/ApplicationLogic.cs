@@ -404,6 +404,12 @@ namespace NewMaterialDriver
       {
         window.ShowError("File could not be read: " +
           ex.Message);
+        if (this.stepSequence.Count == 0)
+        {
+          CreateBasicStep();
+          this.currentStepSelectedIndex = 0;
+          this.UpdateWindowToCurrentStep();
+        }
         return;
       }
       String result = this.AnalyzeBatch(text);
@@ -425,6 +431,13 @@ namespace NewMaterialDriver
       }
       else
       {
+        if (this.stepSequence.Count == 0)
+        {
+          CreateBasicStep();
+        }
+        this.currentStepSelectedIndex = 0;
+        this.lastStepSolvedIndex = -1;
+        this.UpdateWindowToCurrentStep();
         window.ShowError(result);
       }
     }
@@ -595,8 +608,8 @@ namespace NewMaterialDriver
 
     private void UpdateWindowToNewMaterial()
     {
-      window.DataState.CurrentMaterialDetails = wrapper.MaterialDetails;
-      window.DataState.CurrentMaterialName = wrapper.MaterialName;
+      window.DataState.CurrentMaterialDetails = wrapper?.MaterialDetails;
+      window.DataState.CurrentMaterialName = wrapper?.MaterialName;
     }
 
 
@@ -933,12 +946,18 @@ namespace NewMaterialDriver
         }
         else if (flag == 3)
         {
-          idealization = Convert.ToInt32(word);
+          if (!Int32.TryParse(word, out idealization))
+          {
+            return "File syntax error - Idealization value " + word + " cannot be parsed";
+          }
           flag = -1;
         }
         else if (flag == 4)
         {
-          numberOfComponents = Convert.ToInt32(word);
+          if (!Int32.TryParse(word, out numberOfComponents))
+          {
+            return "File syntax error - Number of components " + word + " cannot be parsed";
+          }
           if (!Enum.IsDefined(typeof(ProblemType), numberOfComponents))
           {
             return "Error - " + numberOfComponents +
@@ -959,7 +978,11 @@ namespace NewMaterialDriver
             previouslyLoaded = new bool[numberOfComponents];
           }
 
-          int wordAsInt = Convert.ToInt32(word);
+          int wordAsInt;
+          if (!Int32.TryParse(word, out wordAsInt))
+          {
+            return "File syntax error - Fixed strain value " + word + " cannot be parsed";
+          }
           bool wordAsBool = wordAsInt != 0;
           previouslyLoaded[numberOfSet] = wordAsBool;
           numberOfSet++;
@@ -969,7 +992,7 @@ namespace NewMaterialDriver
         else if (flag == 6)
         {
           if (!Double.TryParse(word,
-            System.Globalization.NumberStyles.Number,
+            System.Globalization.NumberStyles.Number & ~System.Globalization.NumberStyles.AllowThousands,
             new System.Globalization.CultureInfo("en-US"),
             out crackBandValue))
           {
@@ -997,11 +1020,15 @@ namespace NewMaterialDriver
           {
             if (pos == 0)
             {
+              if (numberOfComponents <= 0 || previouslyLoaded.Length != numberOfComponents)
+              {
+                return "File syntax error - number of components and fixed strains must precede loading";
+              }
               loadingValues = new double[numberOfComponents];
             }
 
             bool successfulLoading = Double.TryParse(word,
-              System.Globalization.NumberStyles.Number,
+              System.Globalization.NumberStyles.Number & ~System.Globalization.NumberStyles.AllowThousands,
               new System.Globalization.CultureInfo("en-US"),
               out loadingValues[pos]);
 
