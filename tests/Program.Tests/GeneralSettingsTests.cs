@@ -3,6 +3,7 @@ using System.IO;
 using GartaLia.CommonModels;
 using GartaLia.Enums;
 using GartaLia.Impl;
+using GartaLia.Utils;
 using Microsoft.Win32;
 using Xunit;
 
@@ -56,6 +57,13 @@ namespace Program.Tests
             Assert.Equal(8, settings.ThreadsCount);
             Assert.Equal(ProjectTypeEnum.Creep, settings.AtenaProjectType);
             Assert.Equal("AtenaStudio x64", settings.SelectedExecutable);
+
+            // an install without its path, or none at all, offers no executable
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\ObvatroConsulting\ATENA v5");
+            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ObvatroConsulting\ATENA v5").Close();
+            Assert.Empty(AtenaUtils.GetAvailableExecutables());
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\ObvatroConsulting\ATENA v5");
+            Assert.Empty(AtenaUtils.GetAvailableExecutables());
         }
     }
 }

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using GartaLia.CommonModels;
 using GartaLia.Enums;
 using GartaLia.Impl;
@@ -30,7 +32,11 @@ namespace Program.Tests
             var concreteE = values.First().Value;
             Assert.Empty(RandomizationBusinessLogic.GetRandomnizedFields(selected, count, project.IpCoordinates));
 
-            ProjectFilesBusinessLogic.GenerateRandomizedSampleFiles(project, values, new Dictionary<DirectoryItem, List<List<double>>>(), count);
+            // the .src values are read and the samples written as the .inp writes them, whatever the culture
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("cs-CZ");
+            try { ProjectFilesBusinessLogic.GenerateRandomizedSampleFiles(project, values, new Dictionary<DirectoryItem, List<List<double>>>(), count); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
             XmlUtils.WriteVariationXML(project, values, count);
             var sample = File.ReadAllLines(Path.Combine(project.AbsoluteProjectPath, "task001", "task001.inp"));
             Assert.Contains("  E /*#E*/ " + concreteE[0].ToString("e"), sample);
@@ -104,6 +110,14 @@ namespace Program.Tests
         [Fact]
         public void RandomFieldValuesAreMatchedToTheGroupsElements()
         {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try { RandomFieldValuesAreMatchedInCurrentCulture(); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        private static void RandomFieldValuesAreMatchedInCurrentCulture()
+        {
             var coordinates = new List<string> { "Output data for request: REFERENCE_IP_COORDINATES", "x", "   1   1   0.5   1.5", "   2   7   2.5   3.5", "" }.ParseOutFile();
             var field = new List<List<List<double>>> { new List<List<double>> { new List<double> { 11, 12 }, new List<double> { 21, 22 } } };
             var ccps = coordinates.AddToMatched(new List<string> { "C.fc" }, field, 2);
@@ -111,6 +125,7 @@ namespace Program.Tests
             Assert.Equal(7, ccps[1].Count);
             Assert.StartsWith("       2        7", ccps[1][6]);
             Assert.EndsWith("21", ccps[1][6]);
+            Assert.Contains("         2.5         3.5", ccps[1][6]);
             Assert.Equal(2, coordinates.AddToMatched(new List<string> { "C.fc" }, field).Last().Count - 6);
             Assert.Null(coordinates.AddToMatched(new List<string> { "C.fc" }, new List<List<List<double>>> { new List<List<double>> { new List<double> { 1 } } }));
         }

@@ -36,9 +36,10 @@ namespace GartaLia
 
         private void SelectMonitor(object sender, RoutedEventArgs e)
         {
-            bool b = ProjectView.IsDirty = monitorSelector.SelectedItem != null && !ProjectView.CurrentProject.SelectedMonitor.Equals(monitorSelector.SelectedItem);
+            bool b = monitorSelector.SelectedItem != null && !ProjectView.CurrentProject.SelectedMonitor.Equals(monitorSelector.SelectedItem);
             if (b)
             {
+                ProjectView.IsDirty = true;
                 monitorSelector.GetBindingExpression(Selector.SelectedItemProperty).UpdateSource();
                 DataView.DisplaySelectedHistogram(1);
             }
@@ -336,9 +337,8 @@ namespace GartaLia
             RandomizationBusinessLogic.LoadFileToFreet(freetPath);
             var selectedVariables = RandomizationBusinessLogic.SortVariablesAndLoadToFreet(VariablesBusinessLogic.LoadProjectVariables(ProjectView.CurrentProject), ProjectView.CurrentProject.IpCoordinates);
             var simulationCount = RandomizationBusinessLogic.ExecuteFreetAndReturnSimulationCount(freetPath);
-            if(0 < simulationCount)
+            if(0 < simulationCount && GenerateSampleFiles(selectedVariables, simulationCount))
             {
-                GenerateSampleFiles(selectedVariables, simulationCount);
                 this.ProjectView.HistogramData = new HistogramDataModel();
                 histogram.IsChecked = ProjectView.CurrentProject.ValidateRandomizedInputExists();
                 if ((bool)histogram.IsChecked)
@@ -348,7 +348,7 @@ namespace GartaLia
             }
         }
 
-        private void GenerateSampleFiles(List<Dictionary<RandomizationTypeEnum, List<DirectoryItem>>> selectedVariables, int simulationCount)
+        private bool GenerateSampleFiles(List<Dictionary<RandomizationTypeEnum, List<DirectoryItem>>> selectedVariables, int simulationCount)
         {
             try
             {
@@ -356,10 +356,12 @@ namespace GartaLia
                 var fields = RandomizationBusinessLogic.GetRandomnizedFields(selectedVariables, simulationCount, ProjectView.CurrentProject.IpCoordinates);
                 ProjectFilesBusinessLogic.GenerateRandomizedSampleFiles(ProjectView.CurrentProject, values, fields, simulationCount);
                 XmlUtils.WriteVariationXML(ProjectView.CurrentProject, values, simulationCount);
+                return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show("Generating the sample files failed: " + ex.Message, "JALRIBEX Science", MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
             }
         }
 

@@ -83,7 +83,7 @@ namespace GartaLia.Utils
             var val = Input.Substring(Input.LastIndexOf(Close) + Close.Length);
             try
             {
-                double.Parse(val, System.Globalization.NumberStyles.Any);
+                double.Parse(val, System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture);
                 return val.TrimStart();
             }
             catch (Exception) { }

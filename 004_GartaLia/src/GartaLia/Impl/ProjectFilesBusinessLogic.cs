@@ -4,6 +4,7 @@ using GartaLia.Enums;
 using GartaLia.Utils;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -324,13 +325,13 @@ namespace GartaLia.Impl
                     .Last()
                     .TrimStart();
 
-                if (double.TryParse(valueInFile, out var value) &&
+                if (double.TryParse(valueInFile, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) &&
                     value == randVarEntry.Key.Value.Value)
                 {
                     for (int i = 0; sampleCount > i; i++)
                     {
                         targetLines[i][randVarEntry.Key.SrcLineNo] = srcLines[randVarEntry.Key.SrcLineNo]
-                            .Replace(valueInFile, randVarEntry.Value[i].ToString($"e"));
+                            .Replace(valueInFile, randVarEntry.Value[i].ToString($"e", CultureInfo.InvariantCulture));
                     }
                 }
             }

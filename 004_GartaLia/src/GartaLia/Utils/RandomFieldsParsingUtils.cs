@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System;
+using System.Globalization;
 using GartaLia.CommonModels;
 
 namespace GartaLia.Utils
@@ -13,7 +14,7 @@ namespace GartaLia.Utils
         private static readonly string idPattern = @"\s+\d+\s|^\d+"; // whole indices are separated by white spaces multiple (at start of line cam be without white space)
         private static readonly string valuesPattern = @"(\s*-?\d+\.\d+\s*)"; // doubles
 
-        private static readonly Func<Match, double> convertToDouble = m => Convert.ToDouble(m.Value);
+        private static readonly Func<Match, double> convertToDouble = m => Convert.ToDouble(m.Value, CultureInfo.InvariantCulture);
         private static readonly Func<Match, int> convertToInt = m => Convert.ToInt32(m.Value);
 
         private static KeyValuePair<List<int>, List<double>> ProcessLine(string s)
@@ -98,8 +99,8 @@ namespace GartaLia.Utils
             foreach (var item in afterMatchDict)
             {
                 var indices = string.Join(" ", item.Key.Select(d => d.ToString().PadLeft(8, ' ')));
-                var coords = string.Concat(item.Value.Take(dimention).Select(c => c.ToString().PadLeft(12, ' ')));
-                var variables = string.Concat(item.Value.Skip(dimention).Select(d => d.ToString().PadLeft(24, ' ')));
+                var coords = string.Concat(item.Value.Take(dimention).Select(c => c.ToString(CultureInfo.InvariantCulture).PadLeft(12, ' ')));
+                var variables = string.Concat(item.Value.Skip(dimention).Select(d => d.ToString(CultureInfo.InvariantCulture).PadLeft(24, ' ')));
 
                 tempList.Add(indices + coords + variables);
             }

@@ -306,7 +306,7 @@ namespace GartaLia.Views
         {
             var project = DataContext as MainViewModel;
             double mTemp, tTemp;
-            if (double.TryParse(max.Text, out mTemp) && double.TryParse(min.Text, out tTemp))
+            if (double.TryParse(max.Text, out mTemp) && double.TryParse(min.Text, out tTemp) && resolution.Value.HasValue)
             {
                 if (mTemp - tTemp > 0.0)
                 {
