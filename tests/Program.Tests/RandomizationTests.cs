@@ -32,7 +32,7 @@ namespace Program.Tests
             var concreteE = values.First().Value;
             Assert.Empty(RandomizationBusinessLogic.GetRandomnizedFields(selected, count, project.IpCoordinates));
 
-            // the .src values are read and the samples written as the .inp writes them, whatever the culture
+            // in a decimal-comma culture the .src values are still read, and the samples written, with a decimal point
             var culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("cs-CZ");
             try { ProjectFilesBusinessLogic.GenerateRandomizedSampleFiles(project, values, new Dictionary<DirectoryItem, List<List<double>>>(), count); }
