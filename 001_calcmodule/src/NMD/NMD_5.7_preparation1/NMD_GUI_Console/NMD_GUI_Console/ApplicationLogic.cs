@@ -400,7 +400,7 @@ namespace NewMaterialDriver
         text = File.ReadAllText(address);
 
       }
-      catch (IOException ex)
+      catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
       {
         window.ShowError("File could not be read: " +
           ex.Message);
