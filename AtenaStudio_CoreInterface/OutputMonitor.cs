@@ -88,25 +88,23 @@ namespace AtenaStudio_CoreInterface
                 return null;
             }
             // get index of ‘|’ in node name (node number is in format: name|number)
-            int num1 = -1;
-            int num2 = -1;
+            int firstSeparator = -1;
+            int secondSeparator = -1;
             for (int index = 0; index < name.Length; ++index)
             {
-                if ((int)name[index] == (int)OutputMonitor.NodeSeparatorInMonitorName)
+                if (name[index] == NodeSeparatorInMonitorName)
                 {
-                    if (num1 < 0)
-                        num1 = index;
-                    else if (num2 < 0)
-                        num2 = index;
+                    if (firstSeparator < 0)
+                        firstSeparator = index;
+                    else if (secondSeparator < 0)
+                        secondSeparator = index;
                     else
-                        return (string)null;
+                        return null;
                 }
             }
-            if (num1 < 0 || num2 < 0)
-                return (string)null;
-            string str1 = name.Substring(0, num1);
-            string str2 = name.Substring(num2, name.Length - num2);
-            return str1 + str2;
+            if (firstSeparator < 0 || secondSeparator < 0)
+                return null;
+            return name.Substring(0, firstSeparator) + name.Substring(secondSeparator);
         }
 
         public override string ToString()

@@ -1,8 +1,5 @@
 using System;
 
- 
-using AtenaStudio_CoreInterface;
-
 namespace AtenaStudio_CoreInterface
 {
     public class PlaneAnnotation

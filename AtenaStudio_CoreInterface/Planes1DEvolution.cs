@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
-
-using AtenaStudio_CoreInterface;
 
 namespace AtenaStudio_CoreInterface
 {
@@ -16,15 +13,14 @@ namespace AtenaStudio_CoreInterface
         List<PlaneAnnotation> planeAnnotations;
         public Boolean IsShown { get { return _IsShown; } set { _IsShown = value; } } private Boolean _IsShown;
         public Boolean IsEnabled { get { return _IsEnabled; } set { _IsEnabled = value; } } private Boolean _IsEnabled;
-        public Boolean WasChanged { get { return _Was_Changed; } set { _Was_Changed = value; } } private Boolean _Was_Changed;
-        public Boolean IncludeReferencePlane { get { return _Include_Reference_Plane; } set { _Include_Reference_Plane = value; } } private Boolean _Include_Reference_Plane;
+        public Boolean WasChanged { get { return _WasChanged; } set { _WasChanged = value; } } private Boolean _WasChanged;
+        public Boolean IncludeReferencePlane { get { return _IncludeReferencePlane; } set { _IncludeReferencePlane = value; } } private Boolean _IncludeReferencePlane;
         public List<IntegratedQuantityOnCutPlane> Quantities { get { return quantities; } set { quantities = value; } } private List<IntegratedQuantityOnCutPlane> quantities;
         public List<PlaneAnnotation> PlaneAnnotations { get { return planeAnnotations; } }
 
-        private void setupQuantites() {
-            List<IntegratedQuantityOnCutPlane> quantityList = new List<IntegratedQuantityOnCutPlane>();
-            quantities = quantityList;
-            quantityList.Add(new IntegratedQuantityOnCutPlane(
+        private void setupQuantities() {
+            quantities = new List<IntegratedQuantityOnCutPlane>();
+            quantities.Add(new IntegratedQuantityOnCutPlane(
                 IntegratedQuantitiesOnCutPlane.NormalForce,
                 0.0,
                 0.30196078431372547,
@@ -70,7 +66,7 @@ namespace AtenaStudio_CoreInterface
             out double z_dir) {
 
             double A, B;
-            double angle = ((double)orderNumber) * Math.PI / (double)totalNumber;
+            double angle = orderNumber * Math.PI / totalNumber;
 
             B = Math.Sin(angle);
             A = Math.Cos(angle);
@@ -96,33 +92,28 @@ namespace AtenaStudio_CoreInterface
         }
 
         private void computeDisplacementDirection(IntegratedQuantitiesOnCutPlane quantity, PlaneDefinition plane, out double x_dir, out double y_dir, out double z_dir) {
-            double x, y, z;
-
             switch (quantity) {
                 case IntegratedQuantitiesOnCutPlane.NormalForce:
                 case IntegratedQuantitiesOnCutPlane.ShearForceY:
                 case IntegratedQuantitiesOnCutPlane.MomentX:
-                    plane.GetTangentVector(out x, out y, out z);
+                    plane.GetTangentVector(out x_dir, out y_dir, out z_dir);
                     break;
                 case IntegratedQuantitiesOnCutPlane.ShearForceZ:
                 case IntegratedQuantitiesOnCutPlane.MomentY:
-                    plane.GetUpVector(out x, out y, out z);
+                    plane.GetUpVector(out x_dir, out y_dir, out z_dir);
                     break;
                 case IntegratedQuantitiesOnCutPlane.MomentZ:
-                    plane.GetTangentVector(out x, out y, out z);
-                    x = -x;
-                    y = -y;
-                    z = -z;
+                    plane.GetTangentVector(out x_dir, out y_dir, out z_dir);
+                    x_dir = -x_dir;
+                    y_dir = -y_dir;
+                    z_dir = -z_dir;
                     break;
                 default:
-                    x = 0.0;
-                    y = 0.0;
-                    z = 0.0;
+                    x_dir = 0.0;
+                    y_dir = 0.0;
+                    z_dir = 0.0;
                     break;
             }
-            x_dir = x;
-            y_dir = y;
-            z_dir = z;
         }
 
         unsafe private void intersperseCentroidsWithLine(
@@ -144,25 +135,14 @@ namespace AtenaStudio_CoreInterface
             if (num_of_coords == 1)
             {
                 OpenGL.glBegin(0);
-                double z = *CoordinateArray.ElementAt(z_coords, 1);
-                double y = *CoordinateArray.ElementAt(y_coords, 1);
-                OpenGL.glVertex3d(*CoordinateArray.ElementAt(x_coords, 1), y, z);
+                OpenGL.glVertex3d(*CoordinateArray.ElementAt(x_coords, 1), *CoordinateArray.ElementAt(y_coords, 1), *CoordinateArray.ElementAt(z_coords, 1));
                 OpenGL.glEnd();
             }
             else
             {
                 OpenGL.glBegin(3);
-                int i = 1;
-                if (1 <= num_of_coords)
-                {
-                    do
-                    {
-                        double z = *CoordinateArray.ElementAt(z_coords, i);
-                        double y = *CoordinateArray.ElementAt(y_coords, i);
-                        OpenGL.glVertex3d(*CoordinateArray.ElementAt(x_coords, i), y, z);
-                        i += 1;
-                    } while (i <= num_of_coords);
-                }
+                for (int i = 1; i <= num_of_coords; i++)
+                    OpenGL.glVertex3d(*CoordinateArray.ElementAt(x_coords, i), *CoordinateArray.ElementAt(y_coords, i), *CoordinateArray.ElementAt(z_coords, i));
                 OpenGL.glEnd();
             }
             if (wasCullFaceEnabled)
@@ -275,13 +255,13 @@ namespace AtenaStudio_CoreInterface
             throw new ArgumentNullException();
         }
 
-        public Planes1DEvolution(Planes1DEvolution evolution, PlanesGenerator generator, PostProcess postProces) {
+        public Planes1DEvolution(Planes1DEvolution evolution, PlanesGenerator generator, PostProcess postProcess) {
             this.planesGenerator = generator;
-            this.postProcess = postProces;
+            this.postProcess = postProcess;
             this._IsShown = evolution._IsShown;
             this._IsEnabled = evolution._IsEnabled;
-            this._Was_Changed = evolution._Was_Changed;
-            this._Include_Reference_Plane = evolution._Include_Reference_Plane;
+            this._WasChanged = evolution._WasChanged;
+            this._IncludeReferencePlane = evolution._IncludeReferencePlane;
             quantities = new List<IntegratedQuantityOnCutPlane>();
             foreach (IntegratedQuantityOnCutPlane quantity in evolution.quantities) {
                 quantities.Add(new IntegratedQuantityOnCutPlane(quantity));
@@ -311,9 +291,9 @@ namespace AtenaStudio_CoreInterface
             this.planeAnnotations = new List<PlaneAnnotation>();
             this._IsShown = false;
             this._IsEnabled = false;
-            this._Was_Changed = false;
-            this._Include_Reference_Plane = true;
-            setupQuantites();
+            this._WasChanged = false;
+            this._IncludeReferencePlane = true;
+            setupQuantities();
         }
 
         public Boolean ComputePlaneAnnotations() {
@@ -326,21 +306,13 @@ namespace AtenaStudio_CoreInterface
                 if (planesGenerator.IsEnabled &&
                     planesGenerator.IsValid) {
                     foreach (PlaneDefinition plane in planesGenerator.GeneratedPlanes) {
-                        annotation = null;
-                        PlaneAnnotation annotationToEdit = null;
-                        bool temp = postProcess.IntegrateStressOnCutPlane(plane, out annotationToEdit);
-                        annotation = annotationToEdit;
-                        if (!temp)
+                        if (!postProcess.IntegrateStressOnCutPlane(plane, out annotation))
                             return false;
                         annotations.Add(annotation);
                     }
                 }
-                if (this._Include_Reference_Plane) {
-                    referenceAnnotation = null;
-                    PlaneAnnotation annotationToEdit = null;
-                    bool temp = postProcess.IntegrateStressOnCutPlane(planesGenerator.ReferencePlane, out annotationToEdit);
-                    referenceAnnotation = annotationToEdit;
-                    if (!temp)
+                if (this._IncludeReferencePlane) {
+                    if (!postProcess.IntegrateStressOnCutPlane(planesGenerator.ReferencePlane, out referenceAnnotation))
                         return false;
                     if (planesGenerator.IsEnabled && planesGenerator.GeneratedPlanes.Count >= 2) {
                         double distance = PlaneDefinition.GetDistanceBetweenPlanes(

@@ -114,16 +114,14 @@ namespace AtenaStudio_CoreInterface
             }
         }
 
-        unsafe public static int GetMaxOutputRecordLength()
+        public static int GetMaxOutputRecordLength()
         {
-            fixed (int* ret = &NativeCore.maxOutputRecordLength)
-                return *ret;
+            return NativeCore.maxOutputRecordLength;
         }
 
-        unsafe public static void SetMaxOutputRecordLength(int value)
+        public static void SetMaxOutputRecordLength(int value)
         {
-            fixed (int* ptr = &NativeCore.maxOutputRecordLength)
-                *ptr = value;
+            NativeCore.maxOutputRecordLength = value;
         }
 
         unsafe public static bool IsLicenseExpired()
@@ -135,7 +133,7 @@ namespace AtenaStudio_CoreInterface
         {
             if (postProcessPtr != null)
             {
-                return NativeCore.RefreshFeModelDimension(postProcessPtr) == (byte)0 ? false : true;
+                return NativeCore.RefreshFeModelDimension(postProcessPtr) != 0;
             }
 
             return false;
@@ -428,7 +426,7 @@ namespace AtenaStudio_CoreInterface
             {
                 PlaneDefinition plane = this.selectedPlane;
 
-                return plane != null ? this.cutPlanesGenerators[plane] : (PlanesGenerator)null;
+                return plane != null ? this.cutPlanesGenerators[plane] : null;
             }
         }
 
@@ -463,7 +461,7 @@ namespace AtenaStudio_CoreInterface
             {
                 PlaneDefinition currentPlane = this.selectedPlane;
 
-                return currentPlane != null ? this.cutPlaneAnnotations[currentPlane] : (PlaneAnnotation)null;
+                return currentPlane != null ? this.cutPlaneAnnotations[currentPlane] : null;
             }
         }
 
@@ -522,7 +520,7 @@ namespace AtenaStudio_CoreInterface
         {
             get
             {
-                return (SelectedPlanesGenerator != null) ? this.cutPlanes1DEvolutions[SelectedPlanesGenerator] : (Planes1DEvolution)null;
+                return (SelectedPlanesGenerator != null) ? this.cutPlanes1DEvolutions[SelectedPlanesGenerator] : null;
             }
         }
 
