@@ -112,9 +112,8 @@ namespace AtenaStudio_CoreInterface
 				}
 				workingThread.IsBackground = true;
 				state = ExecutionState.Running;
-				EventArgs args = EventArgs.Empty;
 				if (StateChanged != null)
-					StateChanged(this, args);
+					StateChanged(this, EventArgs.Empty);
 
 				workingThread.Start(parameters);
 			}
@@ -125,9 +124,8 @@ namespace AtenaStudio_CoreInterface
 			if (state == ExecutionState.Running)
 			{
 				setExecutionStateAndPulse(ExecutionState.Paused);
-				EventArgs args = EventArgs.Empty;
 				if (StateChanged != null)
-					StateChanged(this, args);
+					StateChanged(this, EventArgs.Empty);
 			}
 		}
 
@@ -136,9 +134,8 @@ namespace AtenaStudio_CoreInterface
 			if (state == ExecutionState.Paused)
 			{
 				setExecutionStateAndPulse(ExecutionState.Running);
-				EventArgs args = EventArgs.Empty;
 				if (StateChanged != null)
-					StateChanged(this, args);
+					StateChanged(this, EventArgs.Empty);
 			}
 		}
 
