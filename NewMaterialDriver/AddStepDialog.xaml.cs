@@ -23,7 +23,7 @@ namespace NewMaterialDriver
 
         private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            e.Handled = MainWindow.IsTextIntsOnly(e.Text);
+            e.Handled = MainWindow.IsTextNotIntsOnly(e.Text);
         }
 
         private void OKButton_Click(object sender, RoutedEventArgs e)

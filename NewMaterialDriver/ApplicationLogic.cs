@@ -883,7 +883,7 @@ namespace NewMaterialDriver
       String materialDetails = "";
       int numberOfComponents = -1;
       int idealization = -1;
-      bool materialInitFlag = false;
+      bool fatigueFlag = false;
 
       List<Function> functionList = new List<Function>();
       int currentFunctionId = 0;
@@ -926,7 +926,7 @@ namespace NewMaterialDriver
         else if (flag == 1)
         {
           materialName = word.Substring(1, word.Length - 2);
-          materialInitFlag = materialName.Contains("Fatigue")
+          fatigueFlag = materialName.Contains("Fatigue")
             || materialName.Contains("fatigue");
           flag = 2;
         }
@@ -1139,7 +1139,7 @@ namespace NewMaterialDriver
       }
 
       return InitTask(materialName, materialDetails, functionList,
-        materialInitFlag, idealization, crackBandValue);
+        fatigueFlag, idealization, crackBandValue);
     }
   }
 }

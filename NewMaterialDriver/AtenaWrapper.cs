@@ -143,8 +143,7 @@ namespace NewMaterialDriver
 
             try
             {
-                List<MaterialData> resultData = RetrieveDataFromInterface();
-                step.ResultData = resultData;
+                step.ResultData = RetrieveDataFromInterface();
                 step.Solved = true;
             }
             catch (ApplicationException e)
@@ -185,8 +184,7 @@ namespace NewMaterialDriver
                 MaterialData md = new MaterialData(dataOwnerLabels[i]);
                 for (int j = 0; j < dataLabels[i].Length; j++)
                 {
-                    String value = dataValues[i][j];
-                    MaterialDataItem mdi = new MaterialDataItem(dataLabels[i][j], value, dataTypes[i][j]);
+                    MaterialDataItem mdi = new MaterialDataItem(dataLabels[i][j], dataValues[i][j], dataTypes[i][j]);
                     md.Values.Add(mdi);
                 }
                 dataReturn.Add(md);

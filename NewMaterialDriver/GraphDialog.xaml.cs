@@ -119,7 +119,7 @@ namespace NewMaterialDriver
         /*========================================================*/
         private void GraphLineWidthTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            e.Handled = MainWindow.IsTextNumbersOnly(e.Text);
+            e.Handled = MainWindow.IsTextNotNumbersOnly(e.Text);
         }
 
         /*========================================================*/

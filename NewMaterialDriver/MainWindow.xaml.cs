@@ -83,12 +83,12 @@ namespace NewMaterialDriver
             this.xyLineChart.RedrawPlotLines();
         }
 
-        public static bool IsTextNumbersOnly(String text)
+        public static bool IsTextNotNumbersOnly(String text)
         {
             return regexDouble.IsMatch(text);
         }
 
-        public static bool IsTextIntsOnly(String text)
+        public static bool IsTextNotIntsOnly(String text)
         {
             return regexInt.IsMatch(text);
         }
@@ -171,7 +171,7 @@ namespace NewMaterialDriver
 
         private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            e.Handled = IsTextNumbersOnly(e.Text);
+            e.Handled = IsTextNotNumbersOnly(e.Text);
         }
 
         private void Reset_Click(object sender, RoutedEventArgs e)
@@ -215,7 +215,7 @@ namespace NewMaterialDriver
 
         private void Steps_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            e.Handled = IsTextIntsOnly(e.Text);
+            e.Handled = IsTextNotIntsOnly(e.Text);
         }
 
         private void GraphOptionsButton_Click(object sender, RoutedEventArgs e)
@@ -240,14 +240,8 @@ namespace NewMaterialDriver
             {
                 // remove the subnotes for now
                 var hold = this.xyLineChart.SubNotes;
-                int C_xDimension = 0;
-                int C_yDimension = 0;
-
-                C_xDimension = copyDiag.XDimension;
-                C_yDimension = copyDiag.YDimension;
-
-                double fXDimension = C_xDimension <= 0 ? this.plotToCopy.ActualWidth : C_xDimension;
-                double fYDimension = C_yDimension <= 0 ? this.plotToCopy.ActualHeight : C_yDimension;
+                double fXDimension = copyDiag.XDimension <= 0 ? this.plotToCopy.ActualWidth : copyDiag.XDimension;
+                double fYDimension = copyDiag.YDimension <= 0 ? this.plotToCopy.ActualHeight : copyDiag.YDimension;
                 this.xyLineChart.SubNotes = null;
 
                 // just do it manually
@@ -270,12 +264,12 @@ namespace NewMaterialDriver
 
         private void AddStepsButton_Click(object sender, RoutedEventArgs e)
         {
-            AddStepDialog matDiag = new AddStepDialog(this);
-            if (matDiag.ShowDialog() == true)
+            AddStepDialog addStepDiag = new AddStepDialog(this);
+            if (addStepDiag.ShowDialog() == true)
             {
                 try
                 {
-                    logic.AddSteps(matDiag.NumberOfSteps, matDiag.Options, matDiag.BaseStepIndex - 1);
+                    logic.AddSteps(addStepDiag.NumberOfSteps, addStepDiag.Options, addStepDiag.BaseStepIndex - 1);
                 }
                 catch (IndexOutOfRangeException ex)
                 {
@@ -287,7 +281,7 @@ namespace NewMaterialDriver
                         == MessageBoxResult.Yes) // if they don't pick No continue
                     {
                         // copy and start at current index
-                        logic.AddSteps(matDiag.NumberOfSteps, ApplicationLogic.StepCreationOptions.COPY_CURRENT);
+                        logic.AddSteps(addStepDiag.NumberOfSteps, ApplicationLogic.StepCreationOptions.COPY_CURRENT);
                     }
 
                 }

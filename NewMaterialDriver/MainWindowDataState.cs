@@ -471,7 +471,7 @@ namespace NewMaterialDriver
       set
       {
         currentStepSelected = value;
-        StepCounterText = "/" + numberOfSteps; ;
+        StepCounterText = "/" + numberOfSteps;
         PreviousStepAvailable = currentStepSelected > 0;
         NextStepAvailable = currentStepSelected < numberOfSteps - 1;
         LastSolvedStepAvailable = currentStepSelected != LastStepSolved && LastStepSolved != -1;
@@ -587,7 +587,7 @@ namespace NewMaterialDriver
         ForceUpdateStepToWindow();
 
         freezeIncrements = value;
-        OnPropertyChanged("CycleIncrements");
+        OnPropertyChanged();
 
         EditedStepUnsolved = FreezeIncrements || stepUnsolved;
 
@@ -625,7 +625,7 @@ namespace NewMaterialDriver
     }
   }
 
-  public class ColorToBoolConverter : IValueConverter
+  public class BoolToColorConverter : IValueConverter
   {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
@@ -668,11 +668,11 @@ namespace NewMaterialDriver
         double.TryParse(valueString, NumberStyles.Float, new CultureInfo("cs-CZ"), out result);
       if (!isNumber && !isFloatExpNum) return valueString;
 
-      bool isExponentioal = valueString.Contains("e") || valueString.Contains("E");
+      bool isExponential = valueString.Contains("e") || valueString.Contains("E");
 
       string exponentPart = "";
       //let's split the number to the exponent part and the rest
-      if (isExponentioal)
+      if (isExponential)
       {
         int endPosExNum = valueString.Contains("e") ? valueString.LastIndexOf("e") : valueString.LastIndexOf("E");
         exponentPart = valueString.Substring(endPosExNum);

@@ -118,7 +118,7 @@ namespace NewMaterialDriver
 
         private void TextBox_PreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
         {
-            e.Handled = MainWindow.IsTextNumbersOnly(e.Text);
+            e.Handled = MainWindow.IsTextNotNumbersOnly(e.Text);
         }
 
 
