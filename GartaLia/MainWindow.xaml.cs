@@ -36,8 +36,7 @@ namespace GartaLia
 
         private void SelectMonitor(object sender, RoutedEventArgs e)
         {
-            bool b = monitorSelector.SelectedItem != null && !ProjectView.CurrentProject.SelectedMonitor.Equals(monitorSelector.SelectedItem);
-            if (b)
+            if (monitorSelector.SelectedItem != null && !ProjectView.CurrentProject.SelectedMonitor.Equals(monitorSelector.SelectedItem))
             {
                 ProjectView.IsDirty = true;
                 monitorSelector.GetBindingExpression(Selector.SelectedItemProperty).UpdateSource();
@@ -191,9 +190,9 @@ namespace GartaLia
             }
             if(ProjectView.CurrentProject.ValidateDeterministicResultsExist() && File.Exists(Path.Combine(ProjectView.CurrentProject.AbsoluteProjectPath, "monitors.mxml"))) 
             {
-                this.CrossSectionView.md = Utils.PythonUtils.GetMonitorDefinitions(Path.Combine(ProjectView.CurrentProject.AbsoluteProjectPath, "monitors.mxml"));
-                csSelector.ItemsSource = ((IronPython.Runtime.PythonDictionary)CrossSectionView.md[2]).Keys;
-                tSelector.ItemsSource = ((IronPython.Runtime.PythonList)CrossSectionView.md[0]).Cast<dynamic>().Select(p => p.TIME).Distinct().Select(t => Double.Parse((string)t)).OrderBy(x => x).ToList();
+                this.CrossSectionView.monitorDefinitions = Utils.PythonUtils.GetMonitorDefinitions(Path.Combine(ProjectView.CurrentProject.AbsoluteProjectPath, "monitors.mxml"));
+                csSelector.ItemsSource = ((IronPython.Runtime.PythonDictionary)CrossSectionView.monitorDefinitions[2]).Keys;
+                tSelector.ItemsSource = ((IronPython.Runtime.PythonList)CrossSectionView.monitorDefinitions[0]).Cast<dynamic>().Select(p => p.TIME).Distinct().Select(t => Double.Parse((string)t)).OrderBy(x => x).ToList();
             }
         }
 
@@ -352,8 +351,8 @@ namespace GartaLia
         {
             try
             {
-                var values = RandomizationBusinessLogic.GetRandomnizedValues(selectedVariables, simulationCount);
-                var fields = RandomizationBusinessLogic.GetRandomnizedFields(selectedVariables, simulationCount, ProjectView.CurrentProject.IpCoordinates);
+                var values = RandomizationBusinessLogic.GetRandomizedValues(selectedVariables, simulationCount);
+                var fields = RandomizationBusinessLogic.GetRandomizedFields(selectedVariables, simulationCount, ProjectView.CurrentProject.IpCoordinates);
                 ProjectFilesBusinessLogic.GenerateRandomizedSampleFiles(ProjectView.CurrentProject, values, fields, simulationCount);
                 XmlUtils.WriteVariationXML(ProjectView.CurrentProject, values, simulationCount);
                 return true;

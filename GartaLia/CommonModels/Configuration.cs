@@ -27,7 +27,7 @@ namespace GartaLia.CommonModels
 
                     if(lineArray.Length == 2)
                     {
-                        ConfigurationEnum? curEnum = EnumUtils.FindEnumByDescirption<ConfigurationEnum>(lineArray[0].Trim());
+                        ConfigurationEnum? curEnum = EnumUtils.FindEnumByDescription<ConfigurationEnum>(lineArray[0].Trim());
 
                         if(curEnum != null)
                             Add(curEnum.Value, lineArray[1].Trim());
@@ -59,13 +59,13 @@ namespace GartaLia.CommonModels
         {
             return 
                 this.
-                    Select(x => EnumUtils.GetDescriptionValueByIndex(x.Key, LanguageIndex) + CONFIG_FILE_ASSIGNEMENT + x.Value).
+                    Select(x => EnumUtils.GetDescriptionValueByIndex(x.Key, LanguageIndex) + CONFIG_FILE_ASSIGNMENT + x.Value).
                     Aggregate((s1, s2) => s1 + Environment.NewLine + s2);
         }
 
         #region CONST
 
-        static readonly string CONFIG_FILE_ASSIGNEMENT = " = ";
+        static readonly string CONFIG_FILE_ASSIGNMENT = " = ";
 
         #endregion
 

@@ -49,7 +49,7 @@ namespace GartaLia.Impl
                 });
         }
 
-        public static void RunAtenaDeterministicInp(string atenaExe, string projectDir, string taskName, List<MonitorData> monitorsDemo = null)
+        public static void RunAtenaDeterministicInp(string atenaExe, string projectDir, string taskName, List<MonitorData> monitors = null)
         {
             logger.Info("Running ATENA deterministic job {0}\\{1}.inp", projectDir, taskName);
             string commandArgs = string.Format(@"/D ""{0}"" {1}.inp {1}.out {1}.msg {1}.err /silent", projectDir, taskName);
@@ -57,19 +57,19 @@ namespace GartaLia.Impl
                 Process p = Process.Start(new ProcessStartInfo(atenaExe, commandArgs));
                 p.WaitForExit();
                 logger.Info("ATENA deterministic job {0}\\{1}.inp finished with exit code={2}", projectDir, taskName, p.ExitCode);
-                WriteMonitorsXml(projectDir, monitorsDemo);
+                WriteMonitorsXml(projectDir, monitors);
             });
         }
         #endregion
 
         #region private
 
-        private static void WriteMonitorsXml(string projectDir, List<MonitorData> monitorsDemo)
+        private static void WriteMonitorsXml(string projectDir, List<MonitorData> monitors)
         {
             string monitorCsv = Path.Combine(projectDir, "monitors.csv");
-            if (monitorsDemo != null && File.Exists(monitorCsv))
+            if (monitors != null && File.Exists(monitorCsv))
             {
-                var monitorsData = MonitorsBusinessLogic.ExtractMonitorData(monitorCsv, monitorsDemo);
+                var monitorsData = MonitorsBusinessLogic.ExtractMonitorData(monitorCsv, monitors);
                 var points = XmlMonitorUtils.MonitorDataToMonitoringPoints(monitorsData);
                 XmlMonitorUtils.WriteXML(points, monitorCsv.Replace("monitors.csv", "monitors.mxml"), XmlMonitorUtils.GetGPSMLMap());
             }

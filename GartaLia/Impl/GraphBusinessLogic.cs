@@ -334,7 +334,7 @@ namespace GartaLia.Impl
         {
             if (!monitorMap.ContainsKey(key))
             {
-                return (HistogramTypeEnum.Time.Equals(EnumUtils.FindEnumByDescirption<HistogramTypeEnum>(key.Key))) ?
+                return (HistogramTypeEnum.Time.Equals(EnumUtils.FindEnumByDescription<HistogramTypeEnum>(key.Key))) ?
                     monitorMap.First().Value.ToDictionary(m => m.Key, m => m.Value.ToDictionary(v => v.Key, v => v.Key.Time)) :
                     monitorMap.First().Value.ToDictionary(m => m.Key, m => m.Value.ToDictionary(v => v.Key, v => v.Key.Step));
             }

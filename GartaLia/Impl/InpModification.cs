@@ -20,9 +20,9 @@ namespace GartaLia.Impl
             return fileLines.Where(l => Regex.IsMatch(l, materialIdRegex)).Select(l => int.Parse(Regex.Match(l, idExtractRegex).Value)).ToDictionary(l => fileLines.IndexOf("MATERIAL ID " + l), l => l);
         }
 
-        static List<string> generateBlock(int temp, int baseValue)
+        static List<string> generateBlock(int materialId, int baseValue)
         {
-            return new List<string> { "", "MATERIAL ID " + temp, "  NAME \"Material With Random Fields\"", "  TYPE \"CCMaterialWithRandomFields\"", "  BASE " + baseValue, "  FILENAME \"\"", " ;" };
+            return new List<string> { "", "MATERIAL ID " + materialId, "  NAME \"Material With Random Fields\"", "  TYPE \"CCMaterialWithRandomFields\"", "  BASE " + baseValue, "  FILENAME \"\"", " ;" };
         }
 
         static int findIndexToAdd(List<string> fileLines)

@@ -43,9 +43,9 @@ namespace GartaLia.Impl
             return monitorLines.Select(l => ToMonitorData(l)).Distinct().ToList();
         }
 
-        public static List<MonitorData> ExtractMonitorData(string dirPath, List<MonitorData> monitors)
+        public static List<MonitorData> ExtractMonitorData(string filePath, List<MonitorData> monitors)
         {
-            logger.Debug("Extraction of monitor data from {0} started ", dirPath);
+            logger.Debug("Extraction of monitor data from {0} started ", filePath);
 
             var monitorDataList = monitors.Select(m => new MonitorData { Id = m.Id, Name = m.Name, Node = m.Node, Value = m.Value }).ToList();
             var currentMonitorIndex = 0;
@@ -53,7 +53,7 @@ namespace GartaLia.Impl
             var monitorStartLinePrefix = "data for the monitored output:";
             MonitorData currentMonitor = null;
 
-            var lines = FileUtils.FileToStringList(dirPath);
+            var lines = FileUtils.FileToStringList(filePath);
             foreach (var line in lines)
             {
                 if (readMode == READ_NEXT_MONITOR)
@@ -84,7 +84,7 @@ namespace GartaLia.Impl
                 }
             }
 
-            logger.Debug("Extractiion of monitor data from {0} finished", dirPath);
+            logger.Debug("Extractiion of monitor data from {0} finished", filePath);
             return monitorDataList.Where(m => m.ValueLabels != null && m.Values != null).ToList();
         }
 

@@ -116,7 +116,7 @@ namespace GartaLia.Impl
 
         private static List<string> MonitorValuesToTextLines(Dictionary<MonitorValue, List<double>> monitorValues)
         {
-            return monitorValues.Select(v => $"{"\t"}{v.Key.Id}{"\t"}{v.Key.Step}{"\t"}{string.Join("\t", v.Value)}").ToList();
+            return monitorValues.Select(v => $"\t{v.Key.Id}\t{v.Key.Step}\t{string.Join("\t", v.Value)}").ToList();
         }
 
         private static void WriteSampleFiles(List<string> generatedSrcLines, string sourceDirPath, string sampleName, Configuration config, List<string> inpLines, List<string> ccpLines)
@@ -174,7 +174,7 @@ namespace GartaLia.Impl
             return new string[]
             {
                 "-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-=-= -",
-                $"JALRIBEX Studio version BETA",
+                "JALRIBEX Studio version BETA",
                 $"Log started {DateTime.Now}"
             };
         }
@@ -331,7 +331,7 @@ namespace GartaLia.Impl
                     for (int i = 0; sampleCount > i; i++)
                     {
                         targetLines[i][randVarEntry.Key.SrcLineNo] = srcLines[randVarEntry.Key.SrcLineNo]
-                            .Replace(valueInFile, randVarEntry.Value[i].ToString($"e", CultureInfo.InvariantCulture));
+                            .Replace(valueInFile, randVarEntry.Value[i].ToString("e", CultureInfo.InvariantCulture));
                     }
                 }
             }
@@ -343,7 +343,7 @@ namespace GartaLia.Impl
                 var ipCoordinates = metadata.IpCoordinates;
                 ccpLines = ipCoordinates.AddToMatched(
                     randomFields.Keys.Select(k => $"{k.Parent.Name}.{k.Name}").ToList(),
-                    randomFields.Values.Select(l => l).ToList());
+                    randomFields.Values.ToList());
             }
 
             logger.Debug("Generating sample files");

@@ -82,7 +82,7 @@ namespace GartaLia.Impl {
             return LoadSelectedVariablesAndFields(selectedItems, ipCoords);
         }
 
-        public static Dictionary<DirectoryItem, List<double>> GetRandomnizedValues(List<Dictionary<RandomizationTypeEnum, List<DirectoryItem>>> selectedItems, int simulationCount) {
+        public static Dictionary<DirectoryItem, List<double>> GetRandomizedValues(List<Dictionary<RandomizationTypeEnum, List<DirectoryItem>>> selectedItems, int simulationCount) {
             logger.Debug("Reading ranodmized variables from FREET");
             var res = new Dictionary<DirectoryItem, List<double>>();
             selectedItems
@@ -95,7 +95,7 @@ namespace GartaLia.Impl {
             return res;
         }
 
-        public static Dictionary<DirectoryItem, List<List<double>>> GetRandomnizedFields(List<Dictionary<RandomizationTypeEnum, List<DirectoryItem>>> selectedItems, int simulationCount, Dictionary<List<int>, List<double>> ipCoords) {
+        public static Dictionary<DirectoryItem, List<List<double>>> GetRandomizedFields(List<Dictionary<RandomizationTypeEnum, List<DirectoryItem>>> selectedItems, int simulationCount, Dictionary<List<int>, List<double>> ipCoords) {
             logger.Debug("Reading randomized fields from FREET");
             var res = new Dictionary<DirectoryItem, List<List<double>>>();
             if (ipCoords != null && ipCoords.Count != 0) {

@@ -16,10 +16,10 @@ namespace GartaLia.OptimizationTools
 
         private static double CalculateNewPoint(double value, List<KeyValuePair<double, double>> conversionTable)
         {
-            var temp = conversionTable.FindIndex(kvp => kvp.Key.Equals(value));
-            if (temp != -1)
+            var matchIndex = conversionTable.FindIndex(kvp => kvp.Key.Equals(value));
+            if (matchIndex != -1)
             {
-                return conversionTable[temp].Value;
+                return conversionTable[matchIndex].Value;
             }
             else
             {

@@ -55,7 +55,7 @@ namespace GartaLia.Utils
         private static void AddExePathsAndDisplayNamesIfExist(string path32, string path64, AtenaTypeEnum atenaType,
                 Dictionary<string, string> foundExecutables)
         {
-            string exe32path = path32 == null ? null : Path.Combine(path32, $"{ atenaType }{ ".exe" }");
+            string exe32path = path32 == null ? null : Path.Combine(path32, $"{atenaType}.exe");
             logger.Debug("Looking for {0}", exe32path);
             if (File.Exists(exe32path))
             {
@@ -63,7 +63,7 @@ namespace GartaLia.Utils
                 foundExecutables.Add(atenaType.GetDescriptionValueByIndex(0), exe32path);
             }
 
-            string exe64path = path64 == null ? null : Path.Combine(path64, $"{ atenaType }{ "64.exe" }");
+            string exe64path = path64 == null ? null : Path.Combine(path64, $"{atenaType}64.exe");
             logger.Debug("Looking for {0}", exe64path);
             if (File.Exists(exe64path))
             {

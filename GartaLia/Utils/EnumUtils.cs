@@ -6,7 +6,7 @@ namespace GartaLia.Utils
 {
     public static class EnumUtils
     {
-        public static T? FindEnumByDescirption<T>(string description)
+        public static T? FindEnumByDescription<T>(string description)
             where T : struct, Enum
         {
             foreach (var enumVal in (T[])Enum.GetValues(typeof(T)))

@@ -109,8 +109,8 @@ namespace GartaLia.Utils
 
         private static string ModifyOrCopy(string original, string markClose, string variablePattern, List<string> modifiedValues, ref int index, string ccpPath)
         {
-            var FilenamePattern = $"{"\\s*FILENAME\\s*"}({"\""}[^{"\""}]*{"\""})?";
-            string FilenameValue = $"  FILENAME {"\""}{ccpPath}{"\""}";
+            var FilenamePattern = "\\s*FILENAME\\s*(\"[^\"]*\")?";
+            string FilenameValue = $"  FILENAME \"{ccpPath}\"";
             return Regex.Replace(ModifyOrCopy(original, markClose, variablePattern, modifiedValues, ref index), FilenamePattern, FilenameValue);
         }
     }

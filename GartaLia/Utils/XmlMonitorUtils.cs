@@ -46,17 +46,17 @@ namespace GartaLia.Utils
 
         public static void WriteXML(MonitoringPoints data, string targetPath, Dictionary<string, string> map = null)
         {
-            var X = new XmlSerializer(typeof(MonitoringPoints), CreateLabelMapper(map));
-            var WS = File.Create(targetPath);
-            X.Serialize(WS, data);
-            WS.Close();
+            var serializer = new XmlSerializer(typeof(MonitoringPoints), CreateLabelMapper(map));
+            var stream = File.Create(targetPath);
+            serializer.Serialize(stream, data);
+            stream.Close();
         }
 
         public static MonitoringPoints ParseMappedXml(string path, Dictionary<string,string> map = null)
         {
-            var S = new XmlSerializer(typeof(MonitoringPoints), CreateLabelMapper(map));
-            using (System.IO.Stream R = new FileStream(path, FileMode.Open))
-                return (MonitoringPoints)S.Deserialize(R);
+            var serializer = new XmlSerializer(typeof(MonitoringPoints), CreateLabelMapper(map));
+            using (System.IO.Stream stream = new FileStream(path, FileMode.Open))
+                return (MonitoringPoints)serializer.Deserialize(stream);
         }
 
         public static Dictionary<string, string> GetGPSMLMap()
@@ -109,10 +109,10 @@ namespace GartaLia.Utils
                 Value = points.Select(e => new MDSV { X = e.Key, Y=e.Value }).ToList()
             };
 
-            var X = new XmlSerializer(typeof(MDS));
-            var WS = File.Create(output);
-            X.Serialize(WS, dump);
-            WS.Close();
+            var serializer = new XmlSerializer(typeof(MDS));
+            var stream = File.Create(output);
+            serializer.Serialize(stream, dump);
+            stream.Close();
         }
 
         private static XmlAttributeOverrides CreateLabelMapper(Dictionary<string, string> map)

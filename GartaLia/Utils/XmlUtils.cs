@@ -57,10 +57,10 @@ namespace GartaLia.Utils
                 Material = RandomizationBusinessLogic.FlattenTree(FileUtils.DeepClone(project.ProjectVariables))
                             .Select(d => SelectorToMaterial(d)).ToList()
             };
-            var X = new XmlSerializer(typeof(Project));
-            var WS = File.Create(Path.Combine(project.AbsoluteProjectPath, project.BaseName + ".atnxml"));
-            X.Serialize(WS, projectOutput);
-            WS.Close();
+            var serializer = new XmlSerializer(typeof(Project));
+            var stream = File.Create(Path.Combine(project.AbsoluteProjectPath, project.BaseName + ".atnxml"));
+            serializer.Serialize(stream, projectOutput);
+            stream.Close();
             logger.Debug("Writing project {0} metadata to XML finished", project.Directory);
         }
 
@@ -80,19 +80,19 @@ namespace GartaLia.Utils
                 Description = project.Comments,
                 CustomizedSample = samples
             };
-            var X = new XmlSerializer(typeof(Project));
-            var WS = File.Create(Path.Combine(project.AbsoluteProjectPath, project.BaseName + "_variation_model.atnxml"));
-            X.Serialize(WS, projectOutput);
-            WS.Close();
+            var serializer = new XmlSerializer(typeof(Project));
+            var stream = File.Create(Path.Combine(project.AbsoluteProjectPath, project.BaseName + "_variation_model.atnxml"));
+            serializer.Serialize(stream, projectOutput);
+            stream.Close();
             logger.Debug("Writing project {0} variants to XML finished", project.Directory);
         }
 
         public static List<Material> LoadXmlVariants(string path)
         {
             Project project;
-            var S = new XmlSerializer(typeof(Project));
-            using (System.IO.Stream R = new FileStream(path, FileMode.Open))
-                project = (Project)S.Deserialize(R);
+            var serializer = new XmlSerializer(typeof(Project));
+            using (System.IO.Stream stream = new FileStream(path, FileMode.Open))
+                project = (Project)serializer.Deserialize(stream);
 
             return project.Material;
         }

@@ -23,7 +23,7 @@ namespace GartaLia.Views
         public Dictionary<KeyValuePair<string, string>, Dictionary<string, Dictionary<MonitorValue, double>>> monitorData;
         public string outputs;
         public double time;
-        public PythonTuple md;
+        public PythonTuple monitorDefinitions;
         
         public DiagramFitterView()
         {
@@ -33,7 +33,7 @@ namespace GartaLia.Views
         public void Refresh(string csKey)
         {
             var project = DataContext as MainViewModel;
-            var crossSection = PythonUtils.GetCrossSectionAtTime(((PythonDictionary)md[2])[csKey], time, outputs, md[0]);
+            var crossSection = PythonUtils.GetCrossSectionAtTime(((PythonDictionary)monitorDefinitions[2])[csKey], time, outputs, monitorDefinitions[0]);
             if (crossSection == null) return; 
             GraphBusinessLogic.GenerateCrossSectionView(crossSection, project.GraphFitter);
         }

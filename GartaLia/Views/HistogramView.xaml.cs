@@ -54,13 +54,13 @@ namespace GartaLia.Views
                 HistogramTitle = HistogramDisplayName(project.CurrentProject)
             };
             
-            var graphBeans =
+            var histogramValues =
                 GraphBusinessLogic.GenerateHistogramValues(project.MonitorMap[project.CurrentProject.SelectedMonitor], project.CurrentProject.SelectedChart, project.CurrentProject.SelectedStepTime);
-            if (graphBeans != null && 0 < graphBeans.Count)
+            if (histogramValues != null && 0 < histogramValues.Count)
             {
-                var homeFolder = GraphBusinessLogic.LoadPlotPreferences(project.HistogramData, project.CurrentProject);
-                GraphBusinessLogic.PopulateHistogram(graphBeans, project.HistogramData, project.InpVariants.Keys);
-                GraphBusinessLogic.SetPlotPreferencesIfNotSet(project.HistogramData, project.CurrentProject, homeFolder);
+                var histogramId = GraphBusinessLogic.LoadPlotPreferences(project.HistogramData, project.CurrentProject);
+                GraphBusinessLogic.PopulateHistogram(histogramValues, project.HistogramData, project.InpVariants.Keys);
+                GraphBusinessLogic.SetPlotPreferencesIfNotSet(project.HistogramData, project.CurrentProject, histogramId);
             }
             else
             {

@@ -145,8 +145,8 @@ namespace GartaLia.Views
                 project.Settings.ProjectsDirType = ProjectsDirTypeEnum.PathAbsolute;
                 project.Settings.ProjectsDir = project.Settings.AbsolutePath;
             }
-            project.Settings.Platform = EnumUtils.FindEnumByDescirption<PlatformEnum>(project.Settings.SelectedExecutable.Split(' ')[1]).Value;
-            project.Settings.AtenaExecutable = EnumUtils.FindEnumByDescirption<AtenaTypeEnum>(project.Settings.SelectedExecutable).Value;
+            project.Settings.Platform = EnumUtils.FindEnumByDescription<PlatformEnum>(project.Settings.SelectedExecutable.Split(' ')[1]).Value;
+            project.Settings.AtenaExecutable = EnumUtils.FindEnumByDescription<AtenaTypeEnum>(project.Settings.SelectedExecutable).Value;
             int val;
             if (int.TryParse(processes.Text, out val) && int.TryParse(threads.Text, out val))
             {

@@ -27,10 +27,10 @@ namespace Program.Tests
             Assert.True(count > 1);
             Assert.True(File.Exists(freetPath.Replace(".fre", "_bkp.fre")));
 
-            var values = RandomizationBusinessLogic.GetRandomnizedValues(selected, count);
+            var values = RandomizationBusinessLogic.GetRandomizedValues(selected, count);
             Assert.Equal(3, values.Count);
             var concreteE = values.First().Value;
-            Assert.Empty(RandomizationBusinessLogic.GetRandomnizedFields(selected, count, project.IpCoordinates));
+            Assert.Empty(RandomizationBusinessLogic.GetRandomizedFields(selected, count, project.IpCoordinates));
 
             // in a decimal-comma culture the .src values are still read, and the samples written, with a decimal point
             var culture = Thread.CurrentThread.CurrentCulture;
@@ -64,8 +64,8 @@ namespace Program.Tests
             var selected = RandomizationBusinessLogic.SortVariablesAndLoadToFreet(VariablesBusinessLogic.LoadProjectVariables(project), project.IpCoordinates);
             int count = RandomizationBusinessLogic.ExecuteFreetAndReturnSimulationCount(freetPath);
 
-            var values = RandomizationBusinessLogic.GetRandomnizedValues(selected, count);
-            var fields = RandomizationBusinessLogic.GetRandomnizedFields(selected, count, project.IpCoordinates);
+            var values = RandomizationBusinessLogic.GetRandomizedValues(selected, count);
+            var fields = RandomizationBusinessLogic.GetRandomizedFields(selected, count, project.IpCoordinates);
             Assert.Equal(3, values.Count);
             var mu = fields.Single();
             Assert.Equal("MU", mu.Key.Name);
