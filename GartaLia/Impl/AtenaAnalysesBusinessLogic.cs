@@ -44,8 +44,12 @@ namespace GartaLia.Impl
             }).ToList();
             RunAllTasks(settings.ProcessesCount, tasks, finishToken)
                 .ContinueWith((x) => {
+                    tasks.ForEach(t => t.Dispose());
                     tokenSource.Cancel();
-                    logger.Info("Completed executing {0} ATENA jobs", selectedJobs.Count);
+                    if (x.IsFaulted)
+                        logger.Error(x.Exception, "Executing ATENA jobs failed");
+                    else
+                        logger.Info("Completed executing {0} ATENA jobs", selectedJobs.Count);
                 });
         }
 
@@ -57,8 +61,9 @@ namespace GartaLia.Impl
                 Process p = Process.Start(new ProcessStartInfo(atenaExe, commandArgs));
                 p.WaitForExit();
                 logger.Info("ATENA deterministic job {0}\\{1}.inp finished with exit code={2}", projectDir, taskName, p.ExitCode);
+                p.Dispose();
                 WriteMonitorsXml(projectDir, monitors);
-            });
+            }).ContinueWith(t => logger.Error(t.Exception, "ATENA deterministic job {0}\\{1}.inp failed", projectDir, taskName), TaskContinuationOptions.OnlyOnFaulted);
         }
         #endregion
 

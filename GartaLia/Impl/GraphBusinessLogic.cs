@@ -62,6 +62,7 @@ namespace GartaLia.Impl
             var yData = SelectedAxisData(monitorMap, yKey);
 
             var allSeries = xData.Where(x => yData.ContainsKey(x.Key)).ToDictionary(i => i.Key, i => i.Value.Select(m => ToXy(m, yData[i.Key])).Where(v => null != v).ToList());
+            allSeries = allSeries.Where(s => 0 < s.Value.Count).ToDictionary(s => s.Key, s => s.Value);
             if (0 == allSeries.Count)
             {
                 logger.Debug("No xy series to display");

@@ -31,12 +31,13 @@ namespace GartaLia.Utils
             logger.Debug("Reading registry started");
             var foundExecutables = new Dictionary<string, string>();
 
-            AtenaKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32).
-                    OpenSubKey(@"SOFTWARE\ObvatroConsulting\ATENA v5");
+            using (var machine32 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+                AtenaKey = machine32.OpenSubKey(@"SOFTWARE\ObvatroConsulting\ATENA v5");
             string path32 = (string)AtenaKey?.GetValue("DLLPathV5");
+            AtenaKey?.Close();
 
-            AtenaKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).
-                OpenSubKey(@"SOFTWARE\ObvatroConsulting\ATENA v5");
+            using (var machine64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+                AtenaKey = machine64.OpenSubKey(@"SOFTWARE\ObvatroConsulting\ATENA v5");
             string path64 = (string)AtenaKey?.GetValue("DLLPathV5");
 
             AtenaKey?.Close();

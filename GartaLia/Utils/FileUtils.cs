@@ -31,19 +31,21 @@ namespace GartaLia.Utils
         }
         public static List<string> ExcelToStringList(string path)
         {
-            ExcelPackage xlFile = new ExcelPackage(new FileInfo(path));
-            ExcelWorksheet worksheet = xlFile.Workbook.Worksheets.First();
-            List<string> lines = new List<string>();
-
-            int rows = worksheet.Dimension.End.Row;
-            int cols = worksheet.Dimension.End.Column;
-
-            for (int i = 1; i <= rows; ++i)
+            using (ExcelPackage xlFile = new ExcelPackage(new FileInfo(path)))
             {
-                var enabled = from c in worksheet.Cells[i, 1, i, cols] select c.Value == null ? string.Empty : c.Value.ToString();
-                lines.Add(string.Join(";", enabled));
+                ExcelWorksheet worksheet = xlFile.Workbook.Worksheets.First();
+                List<string> lines = new List<string>();
+
+                int rows = worksheet.Dimension.End.Row;
+                int cols = worksheet.Dimension.End.Column;
+
+                for (int i = 1; i <= rows; ++i)
+                {
+                    var enabled = from c in worksheet.Cells[i, 1, i, cols] select c.Value == null ? string.Empty : c.Value.ToString();
+                    lines.Add(string.Join(";", enabled));
+                }
+                return lines;
             }
-            return lines;
         }
 
         public static Dictionary<double, double> StringListToDouble(List<string> stringList)
@@ -61,6 +63,7 @@ namespace GartaLia.Utils
 
         public static void DumpProjectDataToFile(ProjectMetadata objectToDump, bool append = false)
         {
+            lock (CacheLock)
             using (Stream stream = File.Open(Path.Combine(objectToDump.AbsoluteProjectPath, "project.meta"), append ? FileMode.Append : FileMode.Create))
             {
                 binaryFormatter.Serialize(stream, objectToDump);
@@ -147,10 +150,13 @@ namespace GartaLia.Utils
         public static void AsyncCacheProjectList()
         {
             Task.Run(() => {
-                var updated = LoadAndParseAllProjectFiles();
-                ProjectsViewModel.CachedProjects = updated;
-                return updated;
-            });
+                lock (CacheLock)
+                {
+                    var updated = LoadAndParseAllProjectFiles();
+                    ProjectsViewModel.CachedProjects = updated;
+                    return updated;
+                }
+            }).ContinueWith(t => logger.Error(t.Exception, "Reloading project files failed"), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         public static void WatchForChanges()
@@ -173,13 +179,14 @@ namespace GartaLia.Utils
         }
 
         private static readonly BinaryFormatter binaryFormatter = new BinaryFormatter();
+        private static readonly object CacheLock = new object();
 
         private static ProjectMetadata FromBinaryFileToObject(string filePath)
         {
             logger.Debug("Deserializing binary file to object started");
             try
             {
-                using (Stream stream = File.Open(filePath, FileMode.Open))
+                using (Stream stream = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     ProjectMetadata meta = (ProjectMetadata)binaryFormatter.Deserialize(stream);
                     meta.Directory = Path.GetFileName(Path.GetDirectoryName(filePath));

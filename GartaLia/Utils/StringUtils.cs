@@ -35,10 +35,12 @@ namespace GartaLia.Utils
         public static List<string> ExtractMonitorsInfoFromInpLines(List<string> Inp)
         {
             List<string> monitorLines = new List<string>();
+            int lineIndex = -1;
             Inp.ForEach(l => {
+                lineIndex++;
                 if (l.TrimStart().StartsWith("output name", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    var i = Inp.IndexOf(l);
+                    var i = lineIndex;
                     while (!l.TrimEnd().EndsWith(";") && !l.TrimEnd().EndsWith("end", StringComparison.CurrentCultureIgnoreCase) && Inp.Count > (i = i + 1))
                     {
                         l += Inp[i];

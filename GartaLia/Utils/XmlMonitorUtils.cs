@@ -1,4 +1,5 @@
 using GartaLia.CommonModels;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -43,19 +44,19 @@ namespace GartaLia.Utils
             { "MonitoredReference", "MPRR" },
             { nameof(MonitoringPoints), "DataSetGPSML" },
         };
+        private static readonly ConcurrentDictionary<Dictionary<string, string>, XmlSerializer> MappedSerializers = new ConcurrentDictionary<Dictionary<string, string>, XmlSerializer>();
 
         public static void WriteXML(MonitoringPoints data, string targetPath, Dictionary<string, string> map = null)
         {
-            var serializer = new XmlSerializer(typeof(MonitoringPoints), CreateLabelMapper(map));
-            var stream = File.Create(targetPath);
-            serializer.Serialize(stream, data);
-            stream.Close();
+            var serializer = MappedSerializers.GetOrAdd(map ?? DefaultMap, m => new XmlSerializer(typeof(MonitoringPoints), CreateLabelMapper(m)));
+            using (var stream = File.Create(targetPath))
+                serializer.Serialize(stream, data);
         }
 
         public static MonitoringPoints ParseMappedXml(string path, Dictionary<string,string> map = null)
         {
-            var serializer = new XmlSerializer(typeof(MonitoringPoints), CreateLabelMapper(map));
-            using (System.IO.Stream stream = new FileStream(path, FileMode.Open))
+            var serializer = MappedSerializers.GetOrAdd(map ?? DefaultMap, m => new XmlSerializer(typeof(MonitoringPoints), CreateLabelMapper(m)));
+            using (System.IO.Stream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 return (MonitoringPoints)serializer.Deserialize(stream);
         }
 
@@ -110,9 +111,8 @@ namespace GartaLia.Utils
             };
 
             var serializer = new XmlSerializer(typeof(MDS));
-            var stream = File.Create(output);
-            serializer.Serialize(stream, dump);
-            stream.Close();
+            using (var stream = File.Create(output))
+                serializer.Serialize(stream, dump);
         }
 
         private static XmlAttributeOverrides CreateLabelMapper(Dictionary<string, string> map)

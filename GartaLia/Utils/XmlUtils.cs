@@ -58,9 +58,8 @@ namespace GartaLia.Utils
                             .Select(d => SelectorToMaterial(d)).ToList()
             };
             var serializer = new XmlSerializer(typeof(Project));
-            var stream = File.Create(Path.Combine(project.AbsoluteProjectPath, project.BaseName + ".atnxml"));
-            serializer.Serialize(stream, projectOutput);
-            stream.Close();
+            using (var stream = File.Create(Path.Combine(project.AbsoluteProjectPath, project.BaseName + ".atnxml")))
+                serializer.Serialize(stream, projectOutput);
             logger.Debug("Writing project {0} metadata to XML finished", project.Directory);
         }
 
@@ -81,9 +80,8 @@ namespace GartaLia.Utils
                 CustomizedSample = samples
             };
             var serializer = new XmlSerializer(typeof(Project));
-            var stream = File.Create(Path.Combine(project.AbsoluteProjectPath, project.BaseName + "_variation_model.atnxml"));
-            serializer.Serialize(stream, projectOutput);
-            stream.Close();
+            using (var stream = File.Create(Path.Combine(project.AbsoluteProjectPath, project.BaseName + "_variation_model.atnxml")))
+                serializer.Serialize(stream, projectOutput);
             logger.Debug("Writing project {0} variants to XML finished", project.Directory);
         }
 
@@ -91,7 +89,7 @@ namespace GartaLia.Utils
         {
             Project project;
             var serializer = new XmlSerializer(typeof(Project));
-            using (System.IO.Stream stream = new FileStream(path, FileMode.Open))
+            using (System.IO.Stream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 project = (Project)serializer.Deserialize(stream);
 
             return project.Material;

@@ -94,7 +94,7 @@ namespace GartaLia.Views
                 if (!SwitchedProject(location))
                 {
                     histogram.Refresh(1200);
-                    GraphBusinessLogic.RefreshNotRunSeries(project.HistogramData, project.Queue[location].Item2);
+                    GraphBusinessLogic.RefreshNotRunSeries(project.HistogramData, project.Queue.ContainsKey(location) ? project.Queue[location].Item2 : new HashSet<int>());
                     diagram.Refresh(false);
                 }
                 await Task.Delay(5000);
@@ -105,8 +105,9 @@ namespace GartaLia.Views
                 histogram.Refresh(1);
                 diagram.Refresh(true);
             }
-            project.Queue[location].Item2.ExceptWith(selection);
-            if (project.Queue[location].Item2.Count == 0)
+            if (project.Queue.ContainsKey(location))
+                project.Queue[location].Item2.ExceptWith(selection);
+            if (project.Queue.ContainsKey(location) && project.Queue[location].Item2.Count == 0)
             {
                 project.Queue[location].Item1.Dispose();
                 project.Queue.Remove(location);

@@ -7,6 +7,9 @@ using GartaLia.CommonModels;
 using GartaLia.Enums;
 using GartaLia.Impl;
 using GartaLia.Utils;
+using NLog;
+using NLog.Config;
+using NLog.Targets;
 using Xunit;
 
 namespace Program.Tests
@@ -42,6 +45,23 @@ namespace Program.Tests
             Assert.True(done.Token.WaitHandle.WaitOne(60000));
         }
 
+        /// <summary>Collects the errors the program logs from now on</summary>
+        private static MemoryTarget LogErrors()
+        {
+            var errors = new MemoryTarget { Layout = "${message}" };
+            var config = new LoggingConfiguration();
+            config.AddRule(LogLevel.Error, LogLevel.Fatal, errors);
+            LogManager.Configuration = config;
+            return errors;
+        }
+
+        private static string LoggedError(MemoryTarget errors)
+        {
+            for (int i = 0; i < 50 && errors.Logs.Count == 0; i++)
+                Thread.Sleep(100);
+            return string.Join("\n", errors.Logs);
+        }
+
         [Fact]
         public void AnalysesRunTheSelectedSamplesWithTheArgumentsOfTheExecutable()
         {
@@ -75,6 +95,11 @@ namespace Program.Tests
             cancelled.Cancel();
             RunJobs(project, settings, new List<int> { 2 }, cancelled);
             Assert.False(File.Exists(Sample(2, "monitors.csv")));
+
+            var errors = LogErrors();
+            settings.AvailableExecutables[settings.SelectedExecutable] = Path.Combine(project.AbsoluteProjectPath, "missing.exe");
+            RunJobs(project, settings, new List<int> { 2 }, new CancellationTokenSource());
+            Assert.Equal("Executing ATENA jobs failed", LoggedError(errors));
         }
 
         [Fact]
@@ -93,6 +118,10 @@ namespace Program.Tests
             Assert.Equal("DISPLACEMENTS", points.MonitoringPoint[0].Value);
             Assert.Equal(10, points.MonitoredValue.Count);
             Assert.Equal(0.5, points.MonitoredValue.Where(v => v.ParentId == 2).Max(v => v.Time));
+
+            var errors = LogErrors();
+            AtenaAnalysesBusinessLogic.RunAtenaDeterministicInp(Path.Combine(project.AbsoluteProjectPath, "missing.exe"), project.AbsoluteProjectPath, project.BaseName, project.Monitors);
+            Assert.StartsWith("ATENA deterministic job", LoggedError(errors));
         }
     }
 }

@@ -87,6 +87,8 @@ namespace Program.Tests
             Assert.Equal(new[] { "LOAD", "REACTION" }, project.Monitors.Select(m => m.Name));
             Assert.Equal("2", project.Monitors[0].Node);
             Assert.Equal("LVDT3", new List<string> { "output name \"LVDT3_3_DISPLACEMENTS\" data list \"DISPLACEMENTS\" node at 3 ;" }.InpLinesToMonitorModels().Single().Name);
+            Assert.Equal(new[] { "LOAD", "REACTION" }, new List<string> { "output name", " \"LOAD_2_DISPLACEMENTS\" data list \"DISPLACEMENTS\" node at 2 ;",
+                "output name", " \"REACTION_1_REACTIONS\" data list \"REACTIONS\" node at 1 ;" }.InpLinesToMonitorModels().Select(m => m.Name));
             Assert.Contains("COUNT 2", File.ReadAllLines(Path.Combine(project.AbsoluteProjectPath, "task.cco")));
             Assert.Contains("ID=\"Steel\"", File.ReadAllText(Path.Combine(project.AbsoluteProjectPath, "task.atnxml")));
             Assert.False(File.Exists(Path.Combine(project.AbsoluteProjectPath, "task1.inp")));

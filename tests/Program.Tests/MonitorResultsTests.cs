@@ -109,6 +109,13 @@ namespace Program.Tests
             Assert.Equal(-1, graph.YFactor);
             Assert.True(graph.MinX <= 0.1 && graph.MaxX >= 0.2);
             Assert.True(graph.MinY <= -1.0 && graph.MaxY >= -0.3);
+
+            // a sample whose load and reaction are never valid at the same step draws no line
+            map[Load][3] = new Dictionary<MonitorValue, double> { { new MonitorValue { Id = 1, Time = 0.1, Step = 1 }, -0.5 } };
+            map[ReactionY][3] = new Dictionary<MonitorValue, double> { { new MonitorValue { Id = 2, Time = 0.2, Step = 2 }, 20 } };
+            wpf = Record.Exception(() => GraphBusinessLogic.GenerateXyGraphView(map, Load, ReactionY, graph = new DiagramDataModel()));
+            Assert.True(wpf == null || wpf is FileNotFoundException || wpf is TypeLoadException, wpf?.ToString());
+            Assert.True(graph.FlipAxisX);
         }
 
         [Fact]
@@ -117,7 +124,9 @@ namespace Program.Tests
             var sample = Samples()[1];
             var xml = Path.GetTempFileName();
             XmlMonitorUtils.WriteXML(XmlMonitorUtils.MonitorDataToMonitoringPoints(sample), xml, null);
-            var points = XmlMonitorUtils.ParseMappedXml(xml);
+            MonitoringPoints points;
+            using (File.OpenRead(xml))
+                points = XmlMonitorUtils.ParseMappedXml(xml);
             Assert.Equal("R_y", points.MonitoringPoint[1].ValueLabel2);
             Assert.Equal(30.0, points.MonitoredValue.Last().V2.V);
 

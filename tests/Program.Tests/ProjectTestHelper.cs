@@ -50,8 +50,8 @@ namespace Program.Tests
             return project;
         }
 
-        /// <summary>Each save re-reads the project list in the background (FileUtils.AsyncCacheProjectList), holding
-        /// project.meta open a moment: the next save waits for it as a user would.</summary>
+        /// <summary>Each save re-reads the project list in the background (FileUtils.AsyncCacheProjectList):
+        /// it settles before the next step, as a user would wait.</summary>
         public static void Settle()
         {
             Thread.Sleep(300);
