@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Xaml;
 
@@ -669,8 +670,11 @@ namespace NewMaterialDriver
         return "Task not initialized";
       }
 
+      // the repair applies to this computation only: the step keeps its loading
+      double[] sigmaIncrements = step.SigmaIncrements;
       if (this.lastStepSolvedIndex != -1 && window.DataState.ErrorHandling)
       {
+        step.SigmaIncrements = (double[])sigmaIncrements.Clone();
         for (int i = 0; i < step.SigmaIncrements.Length; i++)
         {
           step.SigmaIncrements[i] -=
@@ -680,6 +684,7 @@ namespace NewMaterialDriver
       }
 
       string returnValue = this.wrapper.ComputeStep(step);
+      step.SigmaIncrements = sigmaIncrements;
 
       if (returnValue == "OK")
       {
@@ -838,12 +843,14 @@ namespace NewMaterialDriver
 
       string createResult = this.wrapper.CreateAtenaFunctions(functions);
       if (createResult != "OK") {
+        this.wrapper = null;
         return createResult;
       }
 
       createResult = this.wrapper.CreateAtenaMaterial(materialName, materialDetails);
 			if (createResult != "OK")
 			{
+        this.wrapper = null;
         return createResult;
 			}
 
@@ -902,8 +909,8 @@ namespace NewMaterialDriver
 
       //                                   MATERIAL- IDEAL  NUM   FIX   LOAD  ;  CRACK-BAND
       //                                   ; FUNCT ; ID; NAME; TYPE; DET ... 
-      string[] separators = new string[] { " ", "\n", "\r" };
-      string[] words = batch.Split(separators, StringSplitOptions.RemoveEmptyEntries);
+      // words are separated by spaces and line ends; a quoted name is one word, its spaces included
+      string[] words = Regex.Matches(batch, "\"[^\"\n\r]*\"|[^ \n\r]+").Cast<Match>().Select(m => m.Value).ToArray();
       int flag = -1;
       for (int i = 0; i < words.Length; i++)
       {
