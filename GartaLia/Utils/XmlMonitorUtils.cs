@@ -48,14 +48,14 @@ namespace GartaLia.Utils
 
         public static void WriteXML(MonitoringPoints data, string targetPath, Dictionary<string, string> map = null)
         {
-            var serializer = MappedSerializers.GetOrAdd(map ?? DefaultMap, m => new XmlSerializer(typeof(MonitoringPoints), CreateLabelMapper(m)));
+            var serializer = MappedSerializer(map);
             using (var stream = File.Create(targetPath))
                 serializer.Serialize(stream, data);
         }
 
         public static MonitoringPoints ParseMappedXml(string path, Dictionary<string,string> map = null)
         {
-            var serializer = MappedSerializers.GetOrAdd(map ?? DefaultMap, m => new XmlSerializer(typeof(MonitoringPoints), CreateLabelMapper(m)));
+            var serializer = MappedSerializer(map);
             using (System.IO.Stream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 return (MonitoringPoints)serializer.Deserialize(stream);
         }
@@ -113,6 +113,11 @@ namespace GartaLia.Utils
             var serializer = new XmlSerializer(typeof(MDS));
             using (var stream = File.Create(output))
                 serializer.Serialize(stream, dump);
+        }
+
+        private static XmlSerializer MappedSerializer(Dictionary<string, string> map)
+        {
+            return MappedSerializers.GetOrAdd(map ?? DefaultMap, m => new XmlSerializer(typeof(MonitoringPoints), CreateLabelMapper(m)));
         }
 
         private static XmlAttributeOverrides CreateLabelMapper(Dictionary<string, string> map)

@@ -105,9 +105,9 @@ namespace GartaLia.Views
                 histogram.Refresh(1);
                 diagram.Refresh(true);
             }
-            if (project.Queue.ContainsKey(location))
-                project.Queue[location].Item2.ExceptWith(selection);
-            if (project.Queue.ContainsKey(location) && project.Queue[location].Item2.Count == 0)
+            if (project.Queue.TryGetValue(location, out var queued))
+                queued.Item2.ExceptWith(selection);
+            if (queued?.Item2.Count == 0)
             {
                 project.Queue[location].Item1.Dispose();
                 project.Queue.Remove(location);
